@@ -1,0 +1,11 @@
+namespace ColorMatchingGame
+{
+    public enum ItemType
+    {
+        Dugeonju,
+        Gukhaju,
+        Changpoju,
+        Aengduhwachae,
+        Dosoju
+    }
+}

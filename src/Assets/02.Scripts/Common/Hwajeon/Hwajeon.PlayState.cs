@@ -1,0 +1,11 @@
+namespace Hwajeon
+{
+    public enum PlayState
+    {
+        Step_1,
+        Step_2,
+        Step_3,
+        Step_4,
+        Step_5,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Naengmyeon
+{
+    public enum PlayState
+    {
+        Step_1,
+        Step_2,
+        Step_3,
+        Step_3_2,
+        Step_4,
+    }
+}

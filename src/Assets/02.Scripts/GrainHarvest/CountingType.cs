@@ -1,0 +1,8 @@
+namespace GrainHarvest
+{
+    public enum CountingType
+    {
+        LeftRight = 0,
+        Space = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kongbokgi
+{
+    public enum CookingResultStatus
+    {
+        UnderCooked,
+        WellCooked,
+        Burned
+    }
+}

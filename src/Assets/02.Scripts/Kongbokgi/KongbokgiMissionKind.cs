@@ -1,0 +1,8 @@
+namespace Kongbokgi
+{
+    public enum KongbokgiMissionKind
+    {
+        Bean,
+        BeanAndBarley
+    }
+}

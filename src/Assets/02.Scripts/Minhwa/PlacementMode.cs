@@ -1,0 +1,8 @@
+namespace MinhwaPuzzle
+{
+    public enum PlacementMode
+    {
+        Grid,
+        RandomInArea
+    }
+}

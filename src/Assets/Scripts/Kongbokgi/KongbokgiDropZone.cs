@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Kongbokgi
+{
+    public class KongbokgiDropZone : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace QuizKing
+{
+    [Serializable]
+    public class QuizKingQuestionDataWrapper
+    {
+        public QuizKingQuestionData[] questions;
+    }
+}

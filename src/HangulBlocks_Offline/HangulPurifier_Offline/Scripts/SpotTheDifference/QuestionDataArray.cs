@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Quiz
+{
+    [System.Serializable]
+    public class QuestionDataArray
+    {
+        public QuestionData[] questions;
+    }
+} 
