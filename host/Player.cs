@@ -1,0 +1,232 @@
+// The player: opens a game's scene (host/Scenes/<Game>.cs), runs frames and turns typed commands into input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public sealed class Player
+    {
+        // Each scene is a class named <Game>Scene with `static void Build(SceneBuilder b)`.
+        public static readonly Dictionary<string, Type> Games = typeof(Player).Assembly.GetTypes()
+            .Where(t => t.Namespace == "Host.Scenes" && t.Name.EndsWith("Scene") && t.GetMethod("Build") != null)
+            .ToDictionary(t => t.Name.Substring(0, t.Name.Length - "Scene".Length));
+
+        readonly Action<string> output;
+        GameObject pressed;
+
+        Player(Action<string> output) { this.output = output; }
+
+        public static Player Open(string game, string platform = null, int? seed = null, Action<string> output = null)
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            var player = new Player(output ?? (_ => { }));
+            Engine.output = player.output;
+            Engine.BeginScene(seed);
+            if (platform != null) Application.platform = Enum.Parse<RuntimePlatform>(platform);
+            Games[game].GetMethod("Build").Invoke(null, new object[] { new SceneBuilder() });
+            Engine.EndScene();
+            Engine.Step();
+            return player;
+        }
+
+        public IReadOnlyList<string> Errors => Engine.errors;
+
+        // One command; false on quit.
+        public bool Execute(string line)
+        {
+            string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            try
+            {
+                switch (parts[0])
+                {
+                    case "quit": return false;
+                    case "wait": Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture)); return true;
+                    case "show": output(Show()); return true;
+                    case "key": Input.Tap(Key(parts[1])); break;
+                    case "hold": Input.Hold(Key(parts[1])); break;
+                    case "release": Input.Release(Key(parts[1])); break;
+                    case "joy":
+                        foreach (UltimateJoystick j in Engine.SceneObjects().SelectMany(g => g.components.OfType<UltimateJoystick>()))
+                        {
+                            j.horizontal = Mathf.Clamp(Float(parts[1]), -1f, 1f);
+                            j.vertical = Mathf.Clamp(Float(parts[2]), -1f, 1f);
+                        }
+                        break;
+                    case "click": Click(Find(parts[1])); break;
+                    case "down": Down(Find(parts[1])); break;
+                    case "up": Up(Find(parts[1])); break;
+                    case "drag":
+                        Drag(Find(parts[1]), parts.Length > 3 ? new Vector2(Float(parts[2]), Float(parts[3])) : Center(Find(parts[2])));
+                        return true;
+                    case "type": Type(Find(parts[1]), line.Trim().Substring(line.Trim().IndexOf(parts[1]) + parts[1].Length + 1)); break;
+                    default: output($"Unknown command: {parts[0]}"); return true;
+                }
+                Engine.Step();
+            }
+            catch (PlayerException e)
+            {
+                output(e.Message);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                output($"Bad command: {line.Trim()}");
+            }
+            return true;
+        }
+
+        public void Run(params string[] lines)
+        {
+            foreach (string l in lines) Execute(l);
+        }
+
+        sealed class PlayerException : Exception
+        {
+            public PlayerException(string message) : base(message) { }
+        }
+
+        static float Float(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
+
+        static string PathOf(GameObject g) => g.transform.parent == null ? g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;
+
+        // An object by its path (or the end of its path) or by a unique name; active objects win a tie.
+        public static GameObject Find(string spec)
+        {
+            var all = Engine.SceneObjects().ToList();
+            var found = spec.Contains('/')
+                ? all.Where(g => PathOf(g) == spec || PathOf(g).EndsWith("/" + spec)).ToList()
+                : all.Where(g => g.name == spec).ToList();
+            if (found.Count > 1) found = found.Where(g => g.activeInHierarchy).ToList();
+            if (found.Count == 0) throw new PlayerException($"No object {spec}.");
+            if (found.Count > 1) throw new PlayerException($"{spec} is ambiguous: " + string.Join(", ", found.Select(PathOf)));
+            return found[0];
+        }
+
+        static T Handler<T>(GameObject g) where T : class
+        {
+            for (Transform t = g.transform; t != null; t = t.parent)
+                if (t.gameObject.components.OfType<T>().FirstOrDefault() is T h && (!(h is Behaviour b) || b.isActiveAndEnabled))
+                    return h;
+            return null;
+        }
+
+        static GameObject Owner(object handler) => ((Component)handler).gameObject;
+
+        static Vector2 Center(GameObject g) => g.transform is RectTransform rt ? rt.ScreenCenter : (Vector2)g.transform.position;
+
+        static PointerEventData Pointer(Vector2 at) => new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
+
+        static void Active(GameObject g)
+        {
+            if (!g.activeInHierarchy) throw new PlayerException($"{g.name} is not active.");
+        }
+
+        void Down(GameObject g)
+        {
+            Active(g);
+            pressed = g;
+            Input.Hold(KeyCode.Mouse0);
+            Handler<IPointerDownHandler>(g)?.OnPointerDown(Pointer(Center(g)));
+        }
+
+        void Up(GameObject g)
+        {
+            Input.Release(KeyCode.Mouse0);
+            PointerEventData e = Pointer(Center(g));
+            Handler<IPointerUpHandler>(pressed ?? g)?.OnPointerUp(e);
+            if (pressed == g && g.activeInHierarchy) Handler<IPointerClickHandler>(g)?.OnPointerClick(e);
+            pressed = null;
+        }
+
+        void Click(GameObject g)
+        {
+            Active(g);
+            PointerEventData e = Pointer(Center(g));
+            Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
+            Handler<IPointerUpHandler>(g)?.OnPointerUp(e);
+            if (g.activeInHierarchy) Handler<IPointerClickHandler>(g)?.OnPointerClick(e);
+        }
+
+        // Press on the object, move to the point in a few frames, drop on what is under it (OnDrop before OnEndDrag).
+        void Drag(GameObject g, Vector2 to)
+        {
+            Active(g);
+            Vector2 from = Center(g);
+            PointerEventData e = Pointer(from);
+            Input.Hold(KeyCode.Mouse0);
+            Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
+            IBeginDragHandler begin = Handler<IBeginDragHandler>(g);
+            e.pointerDrag = begin != null ? Owner(begin) : g;
+            begin?.OnBeginDrag(e);
+            Engine.Step();
+            const int steps = 5;
+            for (int i = 1; i <= steps; i++)
+            {
+                e.position = Vector2.Lerp(from, to, i / (float)steps);
+                Handler<IDragHandler>(e.pointerDrag)?.OnDrag(e);
+                Engine.Step();
+            }
+            var hits = new List<RaycastResult>();
+            EventSystem.current?.RaycastAll(e, hits);
+            foreach (RaycastResult hit in hits)
+                if (Handler<IDropHandler>(hit.gameObject) is IDropHandler drop)
+                {
+                    drop.OnDrop(e);
+                    break;
+                }
+            Handler<IEndDragHandler>(e.pointerDrag)?.OnEndDrag(e);
+            Input.Release(KeyCode.Mouse0);
+            if (g.activeInHierarchy) Handler<IPointerUpHandler>(g)?.OnPointerUp(e);
+            Engine.Step();
+        }
+
+        static void Type(GameObject g, string text)
+        {
+            Active(g);
+            InputField field = g.GetComponentInChildren<InputField>() ?? throw new PlayerException($"{g.name} has no input field.");
+            foreach (char c in text.Replace("\\n", "\n")) field.Type(c);
+        }
+
+        // The active objects, indented by depth, with their texts, values and images; a script's object with its position.
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in Engine.roots.ToArray())
+                Show(root.transform, 0, sb);
+            return sb.ToString().TrimEnd('\n');
+        }
+
+        static void Show(Transform t, int depth, StringBuilder sb)
+        {
+            GameObject g = t.gameObject;
+            if (!g.activeInHierarchy) return;
+            sb.Append(' ', depth * 2).Append(g.name);
+            foreach (Component c in g.components)
+            {
+                switch (c)
+                {
+                    case TMP_Text tmp: sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"'); break;
+                    case Text text: sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"'); break;
+                    case Image img: sb.Append(img.sprite != null ? $" [image {img.sprite.name}]" : " [image]"); break;
+                    case RawImage raw: sb.Append(raw.texture != null ? $" [raw image {raw.texture.name}]" : " [raw image]"); break;
+                    case Button b: sb.Append(b.interactable ? " (button)" : " (button, off)"); break;
+                    case Slider s: sb.Append($" [slider {s.value:0.##} of {s.minValue:0.##}..{s.maxValue:0.##}]"); break;
+                    case InputField f: sb.Append($" [input \"{f.text}\"]"); break;
+                }
+            }
+            if (t is RectTransform rt && g.components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly))
+                sb.Append($" @({rt.anchoredPosition.x:0}, {rt.anchoredPosition.y:0})");
+            sb.Append('\n');
+            foreach (Transform child in t.children.ToArray()) Show(child, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,225 @@
+// Stand-in for UnityEngine.UI: graphics keep their values; Button invokes onClick when active and interactable;
+// Slider clamps and fires onValueChanged; InputField takes typed characters through onValidateInput, characterLimit
+// and onValueChanged.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        internal Color colorValue = Color.white;
+        internal bool raycastTargetValue = true;
+
+        public Color color { get => colorValue; set => colorValue = value; }
+        public bool raycastTarget { get => raycastTargetValue; set => raycastTargetValue = value; }
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        internal Sprite spriteValue;
+        internal float alphaHitValue;
+
+        public Sprite sprite { get => spriteValue; set => spriteValue = value; }
+        public float alphaHitTestMinimumThreshold { get => alphaHitValue; set => alphaHitValue = value; }
+
+        public void SetNativeSize()
+        {
+            if (spriteValue != null && rectTransform != null) rectTransform.sizeDelta = spriteValue.rect.size;
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        internal Texture textureValue;
+        internal Rect uvRectValue = new Rect(0f, 0f, 1f, 1f);
+
+        public Texture texture { get => textureValue; set => textureValue = value; }
+        public Rect uvRect { get => uvRectValue; set => uvRectValue = value; }
+
+        public void SetNativeSize()
+        {
+            if (textureValue != null && rectTransform != null)
+                rectTransform.sizeDelta = new Vector2(textureValue.width, textureValue.height);
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        internal string textValue = "";
+        internal float fontSizeValue = 14f;
+        [NonSerialized] readonly TextGenerator generator = new TextGenerator();
+
+        public string text { get => textValue; set => textValue = value ?? ""; }
+        public TextGenerator cachedTextGenerator => generator;
+
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents) =>
+            new TextGenerationSettings { width = extents.x, fontSize = fontSizeValue };
+    }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public float colorMultiplier { get; set; }
+    }
+
+    public struct Navigation
+    {
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public Mode mode { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        internal bool interactableValue = true;
+        internal Navigation navigationValue;
+        internal ColorBlock colorsValue;
+
+        public bool interactable { get => interactableValue; set => interactableValue = value; }
+        public Image image => GetComponent<Image>();
+        public Navigation navigation { get => navigationValue; set => navigationValue = value; }
+        public ColorBlock colors { get => colorsValue; set => colorsValue = value; }
+
+        internal bool IsInteractable()
+        {
+            if (!interactableValue || !isActiveAndEnabled) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (CanvasGroup cg in t.gameObject.components.OfType<CanvasGroup>())
+                    if (cg.enabledValue && !cg.interactableValue) return false;
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        internal ButtonClickedEvent onClickValue = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick => onClickValue;
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsInteractable()) onClickValue.Invoke();
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+
+        internal float minValueValue;
+        internal float maxValueValue = 1f;
+        internal float valueValue;
+        internal SliderEvent onValueChangedValue = new SliderEvent();
+
+        public SliderEvent onValueChanged => onValueChangedValue;
+        public float minValue { get => minValueValue; set { minValueValue = value; this.value = valueValue; } }
+        public float maxValue { get => maxValueValue; set { maxValueValue = value; this.value = valueValue; } }
+
+        public float value
+        {
+            get => valueValue;
+            set
+            {
+                float v = Mathf.Clamp(value, minValueValue, maxValueValue);
+                if (v == valueValue) return;
+                valueValue = v;
+                onValueChangedValue.Invoke(v);
+            }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        internal string textValue = "";
+        internal int characterLimitValue;
+        internal LineType lineTypeValue;
+        internal Text textComponentValue;
+        internal Graphic placeholderValue;
+        internal OnChangeEvent onValueChangedValue = new OnChangeEvent();
+        [NonSerialized] int caret;
+        [NonSerialized] bool focused;
+
+        [field: NonSerialized] public OnValidateInput onValidateInput { get; set; }
+        public OnChangeEvent onValueChanged => onValueChangedValue;
+        public int characterLimit { get => characterLimitValue; set => characterLimitValue = value; }
+        public LineType lineType { get => lineTypeValue; set => lineTypeValue = value; }
+        public Text textComponent => textComponentValue;
+        public Graphic placeholder => placeholderValue;
+        public bool isFocused => focused;
+        public int caretPosition { get => Math.Min(caret, textValue.Length); set => caret = Math.Clamp(value, 0, textValue.Length); }
+
+        public string text
+        {
+            get => textValue;
+            set
+            {
+                string v = value ?? "";
+                if (characterLimitValue > 0 && v.Length > characterLimitValue) v = v.Substring(0, characterLimitValue);
+                if (v == textValue) return;
+                textValue = v;
+                caret = Math.Min(caret, v.Length);
+                Show();
+                onValueChangedValue.Invoke(v);
+            }
+        }
+
+        public void ActivateInputField() => focused = true;
+        public void DeactivateInputField() => focused = false;
+        public void MoveTextEnd(bool shift) => caret = textValue.Length;
+
+        void Show()
+        {
+            if (textComponentValue != null) textComponentValue.text = textValue;
+        }
+
+        // One typed character, as the field takes a key press.
+        internal void Type(char c)
+        {
+            focused = true;
+            if (c == '\n' && lineTypeValue != LineType.MultiLineNewline) return;
+            int at = caretPosition;
+            if (onValidateInput != null) c = onValidateInput(textValue, at, c);
+            if (c == '\0') return;
+            if (characterLimitValue > 0 && textValue.Length >= characterLimitValue) return;
+            textValue = textValue.Insert(at, c.ToString());
+            caret = at + 1;
+            Show();
+            onValueChangedValue.Invoke(textValue);
+        }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        internal ScaleMode uiScaleModeValue = ScaleMode.ScaleWithScreenSize;
+        public ScaleMode uiScaleMode => uiScaleModeValue;
+    }
+
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            foreach (GameObject g in Hits(Descendants(transform), eventData.position))
+                resultAppendList.Add(new RaycastResult { hit = g });
+        }
+
+        static IEnumerable<GameObject> Descendants(Transform t)
+        {
+            yield return t.gameObject;
+            foreach (Transform c in t.children.ToArray())
+                foreach (GameObject g in Descendants(c))
+                    yield return g;
+        }
+    }
+}
