@@ -33,6 +33,7 @@ namespace Host
             if (platform != null) Application.platform = Enum.Parse<RuntimePlatform>(platform);
             Games[game].GetMethod("Build").Invoke(null, new object[] { new SceneBuilder() });
             Engine.EndScene();
+            Engine.SetScreen(Screen.width, Screen.height);
             Engine.Step();
             return player;
         }
@@ -55,7 +56,7 @@ namespace Host
                     case "hold": Input.Hold(Key(parts[1])); break;
                     case "release": Input.Release(Key(parts[1])); break;
                     case "joy":
-                        foreach (UltimateJoystick j in Engine.SceneObjects().SelectMany(g => g.components.OfType<UltimateJoystick>()))
+                        foreach (UltimateJoystick j in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<UltimateJoystick>()))
                         {
                             j.horizontal = Mathf.Clamp(Float(parts[1]), -1f, 1f);
                             j.vertical = Mathf.Clamp(Float(parts[2]), -1f, 1f);
@@ -224,7 +225,11 @@ namespace Host
                 }
             }
             if (t is RectTransform rt && g.components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly))
+            {
                 sb.Append($" @({rt.anchoredPosition.x:0}, {rt.anchoredPosition.y:0})");
+                float z = rt.localEulerAngles.z > 180f ? rt.localEulerAngles.z - 360f : rt.localEulerAngles.z;
+                if (Math.Abs(z) >= 0.5f) sb.Append($" {z:0}°");
+            }
             sb.Append('\n');
             foreach (Transform child in t.children.ToArray()) Show(child, depth + 1, sb);
         }

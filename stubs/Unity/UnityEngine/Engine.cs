@@ -92,6 +92,15 @@ namespace UnityEngine.StandIn
                 if (root.activeInHierarchy) Activate(root);
         }
 
+        // The screen (the player's window) takes a size: Unity tells the UI through OnRectTransformDimensionsChange.
+        internal static void SetScreen(int width, int height)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            foreach (MonoBehaviour mb in ActiveBehaviours())
+                if (mb.isActiveAndEnabled) Messages.Call(mb, "OnRectTransformDimensionsChange");
+        }
+
         internal static void Wake(Component c)
         {
             if (c is not Behaviour b || c.destroyed) return;
