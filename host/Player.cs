@@ -20,7 +20,7 @@ namespace Host
             .ToDictionary(t => t.Name.Substring(0, t.Name.Length - "Scene".Length));
 
         readonly Action<string> output;
-        GameObject pressed;
+        GameObject pressed, hovered;
 
         Player(Action<string> output) { this.output = output; }
 
@@ -131,9 +131,20 @@ namespace Host
             if (!g.activeInHierarchy) throw new PlayerException($"{g.name} is not active.");
         }
 
+        // The pointer moves onto the object: exit from the one it was over, enter this one.
+        void Hover(GameObject g)
+        {
+            if (hovered == g) return;
+            PointerEventData e = Pointer(Center(g));
+            if (hovered != null && hovered.activeInHierarchy) Handler<IPointerExitHandler>(hovered)?.OnPointerExit(e);
+            hovered = g;
+            Handler<IPointerEnterHandler>(g)?.OnPointerEnter(e);
+        }
+
         void Down(GameObject g)
         {
             Active(g);
+            Hover(g);
             pressed = g;
             Input.Hold(KeyCode.Mouse0);
             Handler<IPointerDownHandler>(g)?.OnPointerDown(Pointer(Center(g)));
@@ -141,6 +152,7 @@ namespace Host
 
         void Up(GameObject g)
         {
+            Hover(g);
             Input.Release(KeyCode.Mouse0);
             PointerEventData e = Pointer(Center(g));
             Handler<IPointerUpHandler>(pressed ?? g)?.OnPointerUp(e);
@@ -151,6 +163,7 @@ namespace Host
         void Click(GameObject g)
         {
             Active(g);
+            Hover(g);
             PointerEventData e = Pointer(Center(g));
             Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
             Handler<IPointerUpHandler>(g)?.OnPointerUp(e);
@@ -161,6 +174,7 @@ namespace Host
         void Drag(GameObject g, Vector2 to)
         {
             Active(g);
+            Hover(g);
             Vector2 from = Center(g);
             PointerEventData e = Pointer(from);
             Input.Hold(KeyCode.Mouse0);

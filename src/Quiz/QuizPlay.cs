@@ -155,6 +155,7 @@ namespace Quiz
 
         public void OnRestartButton()
         {
+            quizManager.answerCount = 0;
             OnStart();
         }
         public void OnManualButton()

@@ -27,7 +27,7 @@ namespace Quiz
         }
         private GameState currentState;
         int questionCount = 10;
-        int answerCount = 0;
+        internal int answerCount = 0;
 
         private void Start()
         {
@@ -126,8 +126,8 @@ namespace Quiz
                     // 무작위로 문제 가져오기
                     var pickedQeustions = questions.ToList();
                     pickedQeustions = pickedQeustions.OrderBy(x => UnityEngine.Random.value).ToList();
-                    quizPlay.QuizStart(pickedQeustions.GetRange(0, Math.Min(questionCount, pickedQeustions.Count)));
                     quizPlay.gameObject.SetActive(true);
+                    quizPlay.QuizStart(pickedQeustions.GetRange(0, Math.Min(questionCount, pickedQeustions.Count)));
                     break;
                 case GameState.Result:
                     resultPanel.gameObject.SetActive(true);
