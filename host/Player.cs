@@ -126,9 +126,14 @@ namespace Host
 
         static PointerEventData Pointer(Vector2 at) => new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
 
-        static void Active(GameObject g)
+        // The pointer on the object's centre reaches what Unity's raycast finds there: the front-most raycast target.
+        static GameObject Hit(GameObject g)
         {
             if (!g.activeInHierarchy) throw new PlayerException($"{g.name} is not active.");
+            var hits = new List<RaycastResult>();
+            EventSystem.current?.RaycastAll(Pointer(Center(g)), hits);
+            if (hits.Count == 0) throw new PlayerException($"Nothing under the pointer at {g.name}.");
+            return hits[0].gameObject;
         }
 
         // The pointer moves onto the object: exit from the one it was over, enter this one.
@@ -141,17 +146,18 @@ namespace Host
             Handler<IPointerEnterHandler>(g)?.OnPointerEnter(e);
         }
 
-        void Down(GameObject g)
+        void Down(GameObject target)
         {
-            Active(g);
+            GameObject g = Hit(target);
             Hover(g);
             pressed = g;
             Input.Hold(KeyCode.Mouse0);
             Handler<IPointerDownHandler>(g)?.OnPointerDown(Pointer(Center(g)));
         }
 
-        void Up(GameObject g)
+        void Up(GameObject target)
         {
+            GameObject g = Hit(target);
             Hover(g);
             Input.Release(KeyCode.Mouse0);
             PointerEventData e = Pointer(Center(g));
@@ -160,9 +166,9 @@ namespace Host
             pressed = null;
         }
 
-        void Click(GameObject g)
+        void Click(GameObject target)
         {
-            Active(g);
+            GameObject g = Hit(target);
             Hover(g);
             PointerEventData e = Pointer(Center(g));
             Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
@@ -171,9 +177,9 @@ namespace Host
         }
 
         // Press on the object, move to the point in a few frames, drop on what is under it (OnDrop before OnEndDrag).
-        void Drag(GameObject g, Vector2 to)
+        void Drag(GameObject target, Vector2 to)
         {
-            Active(g);
+            GameObject g = Hit(target);
             Hover(g);
             Vector2 from = Center(g);
             PointerEventData e = Pointer(from);
@@ -206,7 +212,7 @@ namespace Host
 
         static void Type(GameObject g, string text)
         {
-            Active(g);
+            if (!g.activeInHierarchy) throw new PlayerException($"{g.name} is not active.");
             InputField field = g.GetComponentInChildren<InputField>() ?? throw new PlayerException($"{g.name} has no input field.");
             foreach (char c in text.Replace("\\n", "\n")) field.Type(c);
         }

@@ -28,6 +28,12 @@ namespace UnityEngine.StandIn
 
         internal static void Reset()
         {
+            // The old scene is unloaded: its objects compare equal to null from now on.
+            foreach (GameObject go in SceneObjects().ToList())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             roots.Clear();
             coroutines.Clear();
             invokes.Clear();

@@ -68,6 +68,7 @@ namespace SpotTheDifference
             remainingTime = totalGameTime; // 남은 시간 초기화
             StartCoroutine(GameTimer()); // 타이머 코루틴 시작
             LoadStagePrefab(); // Stage 표시
+            currentScoreText.text = string.Format("{0}/{1}", currentScore, currentPicture.transform.Find("Picture_Sub").GetComponentsInChildren<Button>(true).Length);
         }
         private void LoadStagePrefab()
         {
