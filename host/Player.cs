@@ -233,6 +233,7 @@ namespace Host
             sb.Append(' ', depth * 2).Append(g.name);
             foreach (Component c in g.components)
             {
+                if (c is Graphic graphic && !graphic.enabled) continue;
                 switch (c)
                 {
                     case TMP_Text tmp: sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"'); break;
