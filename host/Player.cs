@@ -43,7 +43,9 @@ namespace Host
         // One command; false on quit.
         public bool Execute(string line)
         {
-            string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // Words split on spaces; a name with spaces goes in double quotes.
+            string[] parts = System.Text.RegularExpressions.Regex.Matches(line.Trim(), "\"([^\"]*)\"|\\S+")
+                .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
             try
             {
