@@ -54,7 +54,10 @@ namespace Host
                     case "quit": return false;
                     case "wait": Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture)); return true;
                     case "show": output(Show()); return true;
-                    case "key": Input.Tap(Key(parts[1])); break;
+                    case "key":
+                        Input.Tap(Key(parts[1]));
+                        if (Key(parts[1]) == KeyCode.Backspace) InputField.focused?.Backspace();
+                        break;
                     case "hold": Input.Hold(Key(parts[1])); break;
                     case "release": Input.Release(Key(parts[1])); break;
                     case "joy":
@@ -70,7 +73,7 @@ namespace Host
                     case "drag":
                         Drag(Find(parts[1]), parts.Length > 3 ? new Vector2(Float(parts[2]), Float(parts[3])) : Center(Find(parts[2])));
                         return true;
-                    case "type": Type(Find(parts[1]), line.Trim().Substring(line.Trim().IndexOf(parts[1]) + parts[1].Length + 1)); break;
+                    case "type": Type(Find(parts[1]), line.Trim().Substring(line.Trim().IndexOf(parts[1]) + parts[1].Length + 1)); return true;
                     default: output($"Unknown command: {parts[0]}"); return true;
                 }
                 Engine.Step();
@@ -212,11 +215,17 @@ namespace Host
             Engine.Step();
         }
 
+        // Clicks into the field, then types a character every 0.1 s into whichever field has the focus by then.
         static void Type(GameObject g, string text)
         {
             if (!g.activeInHierarchy) throw new PlayerException($"{g.name} is not active.");
             InputField field = g.GetComponentInChildren<InputField>() ?? throw new PlayerException($"{g.name} has no input field.");
-            foreach (char c in text.Replace("\\n", "\n")) field.Type(c);
+            field.ActivateInputField();
+            foreach (char c in text.Replace("\\n", "\n"))
+            {
+                InputField.focused?.Type(c);
+                Engine.Run(0.1f);
+            }
         }
 
         // The active objects, indented by depth, with their texts, values and images; a script's object with its position.
@@ -241,7 +250,10 @@ namespace Host
                     case TMP_Text tmp: sb.Append(" \"").Append(tmp.text.Replace("\n", "\\n")).Append('"'); break;
                     case Text text: sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"'); break;
                     case Image img: sb.Append(img.sprite != null ? $" [image {img.sprite.name}]" : " [image]"); break;
-                    case RawImage raw: sb.Append(raw.texture != null ? $" [raw image {raw.texture.name}]" : " [raw image]"); break;
+                    case RawImage raw when raw.texture != null:
+                        sb.Append(raw.texture.name != "" ? $" [raw image {raw.texture.name}]" : $" [raw image {raw.texture.width}x{raw.texture.height}]");
+                        break;
+                    case RawImage: sb.Append(" [raw image]"); break;
                     case Button b: sb.Append(b.interactable ? " (button)" : " (button, off)"); break;
                     case Slider s: sb.Append($" [slider {s.value:0.##} of {s.minValue:0.##}..{s.maxValue:0.##}]"); break;
                     case InputField f: sb.Append($" [input \"{f.text}\"]"); break;

@@ -51,6 +51,7 @@ namespace UnityEngine.StandIn
             Physics2D.Reset();
             DG.Tweening.DOTween.Reset();
             UnityEngine.EventSystems.EventSystem.current = null;
+            UnityEngine.UI.InputField.focused = null;
         }
 
         internal static void Log(string line)

@@ -84,6 +84,8 @@ namespace UnityEngine.EventSystems
                 raycastResults.Add(new RaycastResult { hit = g });
         }
 
-        public void SetSelectedGameObject(GameObject selected) { }
+        // Selecting an object moves the input focus to its InputField, or drops it.
+        public void SetSelectedGameObject(GameObject selected) =>
+            InputField.focused = selected != null ? selected.GetComponent<InputField>() : null;
     }
 }

@@ -57,7 +57,16 @@ namespace UnityEngine.UI
         [NonSerialized] readonly TextGenerator generator = new TextGenerator();
 
         public string text { get => textValue; set => textValue = value ?? ""; }
-        public TextGenerator cachedTextGenerator => generator;
+
+        // Laid out as the canvas would: the text wrapped to this graphic's width.
+        public TextGenerator cachedTextGenerator
+        {
+            get
+            {
+                generator.Populate(textValue, GetGenerationSettings(rectTransform != null ? rectTransform.rect.size : Vector2.zero));
+                return generator;
+            }
+        }
 
         public TextGenerationSettings GetGenerationSettings(Vector2 extents) =>
             new TextGenerationSettings { width = extents.x, fontSize = fontSizeValue };
@@ -135,11 +144,15 @@ namespace UnityEngine.UI
         }
     }
 
+    // The legacy InputField: one field at a time has the focus (the EventSystem's selection); typed characters go
+    // through onValidateInput, the line type and characterLimit, and each change fires onValueChanged.
     public class InputField : Selectable
     {
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         public class OnChangeEvent : UnityEvent<string> { }
+
+        internal static InputField focused;
 
         internal string textValue = "";
         internal int characterLimitValue;
@@ -148,7 +161,6 @@ namespace UnityEngine.UI
         internal Graphic placeholderValue;
         internal OnChangeEvent onValueChangedValue = new OnChangeEvent();
         [NonSerialized] int caret;
-        [NonSerialized] bool focused;
 
         [field: NonSerialized] public OnValidateInput onValidateInput { get; set; }
         public OnChangeEvent onValueChanged => onValueChangedValue;
@@ -156,46 +168,70 @@ namespace UnityEngine.UI
         public LineType lineType { get => lineTypeValue; set => lineTypeValue = value; }
         public Text textComponent => textComponentValue;
         public Graphic placeholder => placeholderValue;
-        public bool isFocused => focused;
+        public bool isFocused => focused == this;
         public int caretPosition { get => Math.Min(caret, textValue.Length); set => caret = Math.Clamp(value, 0, textValue.Length); }
 
+        // Set from code as Unity does it: newlines dropped on a single line, each character through the validator.
         public string text
         {
             get => textValue;
             set
             {
                 string v = value ?? "";
+                if (lineTypeValue == LineType.SingleLine) v = v.Replace("\n", "").Replace("\t", "");
+                if (onValidateInput != null)
+                {
+                    string validated = "";
+                    foreach (char c in v)
+                    {
+                        char k = onValidateInput(validated, validated.Length, c);
+                        if (k != '\0') validated += k;
+                    }
+                    v = validated;
+                }
                 if (characterLimitValue > 0 && v.Length > characterLimitValue) v = v.Substring(0, characterLimitValue);
                 if (v == textValue) return;
-                textValue = v;
-                caret = Math.Min(caret, v.Length);
-                Show();
-                onValueChangedValue.Invoke(v);
+                Change(v, Math.Min(caret, v.Length));
             }
         }
 
-        public void ActivateInputField() => focused = true;
-        public void DeactivateInputField() => focused = false;
+        public void ActivateInputField()
+        {
+            focused = this;
+            caret = textValue.Length;
+        }
+
+        public void DeactivateInputField()
+        {
+            if (focused == this) focused = null;
+        }
+
         public void MoveTextEnd(bool shift) => caret = textValue.Length;
 
-        void Show()
+        void Change(string v, int newCaret)
         {
-            if (textComponentValue != null) textComponentValue.text = textValue;
+            textValue = v;
+            caret = newCaret;
+            if (textComponentValue != null) textComponentValue.text = v;
+            if (placeholderValue != null) placeholderValue.enabled = v.Length == 0;
+            onValueChangedValue.Invoke(v);
         }
 
         // One typed character, as the field takes a key press.
         internal void Type(char c)
         {
-            focused = true;
             if (c == '\n' && lineTypeValue != LineType.MultiLineNewline) return;
             int at = caretPosition;
             if (onValidateInput != null) c = onValidateInput(textValue, at, c);
             if (c == '\0') return;
             if (characterLimitValue > 0 && textValue.Length >= characterLimitValue) return;
-            textValue = textValue.Insert(at, c.ToString());
-            caret = at + 1;
-            Show();
-            onValueChangedValue.Invoke(textValue);
+            Change(textValue.Insert(at, c.ToString()), at + 1);
+        }
+
+        internal void Backspace()
+        {
+            int at = caretPosition;
+            if (at > 0) Change(textValue.Remove(at - 1, 1), at - 1);
         }
     }
 
