@@ -8,6 +8,7 @@ namespace PelveTia.TalnoriBingo
     {
         public const int TalCount = 7;
         public const int DalongiId = 7;
+        public const int Dalongi = DalongiId;
         public const int StageCount = 5;
 
         public static readonly string[] TalNames =
