@@ -41,7 +41,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            Cloner.Instantiate(original, parent, true, null, null);
+            Cloner.Instantiate(original, parent, false, null, null);
 
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
             Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
