@@ -283,6 +283,7 @@ namespace PelveTia.Monaegi
             _score = 0;
             _allRoundsClearedSuccessfully = false;
             _isStageResultShowing = false;
+            _showingRoundCompleted = false;
             _remainingHearts = hearts != null && hearts.Length > 0 ? hearts.Length : 3;
             SetHeartsVisible(_remainingHearts);
 
@@ -706,7 +707,6 @@ namespace PelveTia.Monaegi
         {
             _isStageResultShowing = false;
             if (GameManager.Instance != null) GameManager.Instance.HideStageResult();
-            if (!_isPlaying)
             {
                 _isPlaying = true;
                 _remainingHearts = hearts != null && hearts.Length > 0 ? hearts.Length : 3;
