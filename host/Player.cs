@@ -102,20 +102,39 @@ namespace Host
         static float Float(string s) => float.Parse(s, CultureInfo.InvariantCulture);
         static KeyCode Key(string s) => Enum.Parse<KeyCode>(s, true);
 
-        static string PathOf(GameObject g) => g.transform.parent == null ? g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;
+        public static string PathOf(GameObject g)
+        {
+            List<Transform> twins = SameNamed(g.transform);
+            string name = twins.Count > 1 ? $"{g.name}[{twins.IndexOf(g.transform) + 1}]" : g.name;
+            return g.transform.parent == null ? name : PathOf(g.transform.parent.gameObject) + "/" + name;
+        }
 
-        // An object by its path (or the end of its path) or by a unique name; active objects win a tie.
+        // An object by its path (or the end of its path) or by a unique name; active objects win a tie. Among children
+        // of the same name, name[N] is the N-th of them in sibling order, as `show` numbers them.
         public static GameObject Find(string spec)
         {
-            var all = Engine.SceneObjects().ToList();
-            var found = spec.Contains('/')
-                ? all.Where(g => PathOf(g) == spec || PathOf(g).EndsWith("/" + spec)).ToList()
-                : all.Where(g => g.name == spec).ToList();
+            string[] segments = spec.Split('/');
+            var found = Engine.SceneObjects().Where(g => Matches(g.transform, segments)).ToList();
             if (found.Count > 1) found = found.Where(g => g.activeInHierarchy).ToList();
             if (found.Count == 0) throw new PlayerException($"No object {spec}.");
             if (found.Count > 1) throw new PlayerException($"{spec} is ambiguous: " + string.Join(", ", found.Select(PathOf)));
             return found[0];
         }
+
+        static bool Matches(Transform t, string[] segments)
+        {
+            for (int i = segments.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (t == null) return false;
+                var m = System.Text.RegularExpressions.Regex.Match(segments[i], @"^(.*)\[(\d+)\]$");
+                string name = m.Success ? m.Groups[1].Value : segments[i];
+                if (t.name != name || (m.Success && SameNamed(t).IndexOf(t) + 1 != int.Parse(m.Groups[2].Value))) return false;
+            }
+            return true;
+        }
+
+        static List<Transform> SameNamed(Transform t) =>
+            (t.parent != null ? t.parent.children : Engine.roots.Select(r => r.transform).ToList()).Where(s => s.name == t.name).ToList();
 
         static T Handler<T>(GameObject g) where T : class
         {
@@ -241,7 +260,8 @@ namespace Host
         {
             GameObject g = t.gameObject;
             if (!g.activeInHierarchy) return;
-            sb.Append(' ', depth * 2).Append(g.name);
+            List<Transform> twins = SameNamed(t);
+            sb.Append(' ', depth * 2).Append(twins.Count > 1 ? $"{g.name}[{twins.IndexOf(t) + 1}]" : g.name);
             foreach (Component c in g.components)
             {
                 if (c is Graphic graphic && !graphic.enabled) continue;

@@ -240,15 +240,26 @@ namespace UnityEngine.StandIn
                 if (mb.started && mb.isActiveAndEnabled && !mb.destroyed)
                     Messages.Call(mb, "LateUpdate");
 
+            // Destroyed objects go before the frame is drawn; layouts are rebuilt for drawing; then the end of the frame.
+            ProcessDestroys();
+            foreach (GameObject go in SceneObjects().ToList())
+                if (go.activeInHierarchy)
+                    foreach (UnityEngine.UI.LinearLayout layout in go.components.OfType<UnityEngine.UI.LinearLayout>())
+                        if (layout.enabledValue) layout.Apply();
             RunCoroutines(true);
+            ProcessDestroys();
+            coroutines.RemoveAll(c => c.done);
+            Input.EndFrame();
+        }
+
+        static void ProcessDestroys()
+        {
             while (pendingDestroy.Count > 0)
             {
                 Object obj = pendingDestroy[0];
                 pendingDestroy.RemoveAt(0);
                 DestroyNow(obj);
             }
-            coroutines.RemoveAll(c => c.done);
-            Input.EndFrame();
         }
 
         static List<MonoBehaviour> ActiveBehaviours() =>

@@ -259,3 +259,33 @@ namespace UnityEngine.UI
         }
     }
 }
+
+namespace UnityEngine.UI
+{
+    // Stands in for the Horizontal / Vertical Layout Group a scene puts on a container: the active children are
+    // placed one after another in sibling order (a vertical one from the bottom up when reversed), centred on the
+    // container, once a frame as Unity rebuilds layouts before drawing.
+    internal sealed class LinearLayout : Behaviour
+    {
+        internal bool vertical;
+        internal bool bottomUp;
+        internal float spacing;
+
+        internal void Apply()
+        {
+            var items = new List<RectTransform>();
+            foreach (Transform child in transform.children)
+                if (child is RectTransform rt && child.gameObject.activeSelf) items.Add(rt);
+            float Size(RectTransform rt) => vertical ? rt.sizeDelta.y : rt.sizeDelta.x;
+            float total = items.Sum(Size) + spacing * Math.Max(0, items.Count - 1);
+            float at = -total / 2f;
+            foreach (RectTransform rt in items)
+            {
+                float centre = at + Size(rt) / 2f;
+                rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 0.5f);
+                rt.anchoredPosition = vertical ? new Vector2(0f, bottomUp ? centre : -centre) : new Vector2(centre, 0f);
+                at += Size(rt) + spacing;
+            }
+        }
+    }
+}
