@@ -45,6 +45,7 @@ namespace KimjangGame
 
             _acceptedDropCount = 0;
             ResolveRootCanvas();
+            _dragItems.ForEach(item => item.ReturnToOrigin());
             CacheDragItems();
             ResetDropSequenceVisuals();
             ResetDragItems();
