@@ -136,15 +136,23 @@ namespace Host
         static List<Transform> SameNamed(Transform t) =>
             (t.parent != null ? t.parent.children : Engine.roots.Select(r => r.transform).ToList()).Where(s => s.name == t.name).ToList();
 
-        static T Handler<T>(GameObject g) where T : class
+        // Unity's ExecuteEvents: the nearest object up the hierarchy with an active handler, and every handler on it.
+        static GameObject Target<T>(GameObject g) where T : class
         {
             for (Transform t = g.transform; t != null; t = t.parent)
-                if (t.gameObject.components.OfType<T>().FirstOrDefault() is T h && (!(h is Behaviour b) || b.isActiveAndEnabled))
-                    return h;
+                if (Handlers<T>(t.gameObject).Any()) return t.gameObject;
             return null;
         }
 
-        static GameObject Owner(object handler) => ((Component)handler).gameObject;
+        static IEnumerable<T> Handlers<T>(GameObject g) where T : class =>
+            g.components.OfType<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+
+        static void Send<T>(GameObject g, Action<T> call) where T : class
+        {
+            GameObject target = g != null ? Target<T>(g) : null;
+            if (target != null)
+                foreach (T h in Handlers<T>(target)) call(h);
+        }
 
         static Vector2 Center(GameObject g) => g.transform is RectTransform rt ? rt.ScreenCenter : (Vector2)g.transform.position;
 
@@ -165,9 +173,9 @@ namespace Host
         {
             if (hovered == g) return;
             PointerEventData e = Pointer(Center(g));
-            if (hovered != null && hovered.activeInHierarchy) Handler<IPointerExitHandler>(hovered)?.OnPointerExit(e);
+            if (hovered != null && hovered.activeInHierarchy) Send<IPointerExitHandler>(hovered, h => h.OnPointerExit(e));
             hovered = g;
-            Handler<IPointerEnterHandler>(g)?.OnPointerEnter(e);
+            Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(e));
         }
 
         void Down(GameObject target)
@@ -176,7 +184,7 @@ namespace Host
             Hover(g);
             pressed = g;
             Input.Hold(KeyCode.Mouse0);
-            Handler<IPointerDownHandler>(g)?.OnPointerDown(Pointer(Center(g)));
+            Send<IPointerDownHandler>(g, h => h.OnPointerDown(Pointer(Center(g))));
         }
 
         void Up(GameObject target)
@@ -185,8 +193,8 @@ namespace Host
             Hover(g);
             Input.Release(KeyCode.Mouse0);
             PointerEventData e = Pointer(Center(g));
-            Handler<IPointerUpHandler>(pressed ?? g)?.OnPointerUp(e);
-            if (pressed == g && g.activeInHierarchy) Handler<IPointerClickHandler>(g)?.OnPointerClick(e);
+            Send<IPointerUpHandler>(pressed ?? g, h => h.OnPointerUp(e));
+            if (pressed == g && g.activeInHierarchy) Send<IPointerClickHandler>(g, h => h.OnPointerClick(e));
             pressed = null;
         }
 
@@ -195,9 +203,9 @@ namespace Host
             GameObject g = Hit(target);
             Hover(g);
             PointerEventData e = Pointer(Center(g));
-            Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
-            Handler<IPointerUpHandler>(g)?.OnPointerUp(e);
-            if (g.activeInHierarchy) Handler<IPointerClickHandler>(g)?.OnPointerClick(e);
+            Send<IPointerDownHandler>(g, h => h.OnPointerDown(e));
+            Send<IPointerUpHandler>(g, h => h.OnPointerUp(e));
+            if (g.activeInHierarchy) Send<IPointerClickHandler>(g, h => h.OnPointerClick(e));
         }
 
         // Press on the object, move to the point in a few frames, drop on what is under it (OnDrop before OnEndDrag).
@@ -208,29 +216,24 @@ namespace Host
             Vector2 from = Center(g);
             PointerEventData e = Pointer(from);
             Input.Hold(KeyCode.Mouse0);
-            Handler<IPointerDownHandler>(g)?.OnPointerDown(e);
-            IBeginDragHandler begin = Handler<IBeginDragHandler>(g);
-            e.pointerDrag = begin != null ? Owner(begin) : g;
-            begin?.OnBeginDrag(e);
+            Send<IPointerDownHandler>(g, h => h.OnPointerDown(e));
+            e.pointerDrag = Target<IBeginDragHandler>(g) ?? Target<IDragHandler>(g) ?? g;
+            Send<IBeginDragHandler>(e.pointerDrag, h => h.OnBeginDrag(e));
             Engine.Step();
             const int steps = 5;
             for (int i = 1; i <= steps; i++)
             {
                 e.position = Vector2.Lerp(from, to, i / (float)steps);
-                Handler<IDragHandler>(e.pointerDrag)?.OnDrag(e);
+                Send<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
                 Engine.Step();
             }
             var hits = new List<RaycastResult>();
             EventSystem.current?.RaycastAll(e, hits);
-            foreach (RaycastResult hit in hits)
-                if (Handler<IDropHandler>(hit.gameObject) is IDropHandler drop)
-                {
-                    drop.OnDrop(e);
-                    break;
-                }
-            Handler<IEndDragHandler>(e.pointerDrag)?.OnEndDrag(e);
+            GameObject drop = hits.Select(hit => Target<IDropHandler>(hit.gameObject)).FirstOrDefault(t => t != null);
+            Send<IDropHandler>(drop, h => h.OnDrop(e));
+            Send<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
             Input.Release(KeyCode.Mouse0);
-            if (g.activeInHierarchy) Handler<IPointerUpHandler>(g)?.OnPointerUp(e);
+            if (g.activeInHierarchy) Send<IPointerUpHandler>(g, h => h.OnPointerUp(e));
             Engine.Step();
         }
 
