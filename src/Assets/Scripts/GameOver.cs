@@ -138,11 +138,11 @@ namespace NaengmyeonGame
 
         public void ShowScoreBoard()
         {
-            GameStep_1 step1 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_1>(true);
-            GameStep_2 step2 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_2>(true);
-            GameStep_3 step3 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_3>(true);
-            GameStep_3_2 step3_2 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_3_2>(true);
-            GameStep_4 step4 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_4>(true);
+            GameStep_1 step1 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_1>(true);
+            GameStep_2 step2 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_2>(true);
+            GameStep_3 step3 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_3>(true);
+            GameStep_3_2 step3_2 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_3_2>(true);
+            GameStep_4 step4 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_4>(true);
 
             string soupIngredientTag = step1 != null ? step1.GetSoupIngredientTier() : "A3";
             string cookingTag = step2 != null ? step2.GetCookingTierTag() : "B1";

@@ -62,7 +62,7 @@ namespace NaengmyeonGame
 
             if (cookedIngredients.Contains(selectedText))
             {
-                NaengmyeonGame.Naengmyeon.GamePlay.instance.ShowAlert("이미 선택한 재료예요.");
+                Naengmyeon.GamePlay.instance.ShowAlert("이미 선택한 재료예요.");
                 return;
             }
 
@@ -106,18 +106,18 @@ namespace NaengmyeonGame
         {
             if (selectedIngredientParent == null)
             {
-                NaengmyeonGame.Naengmyeon.GamePlay.instance.OnClickNextStep();
+                Naengmyeon.GamePlay.instance.OnClickNextStep();
                 return;
             }
 
             int requiredCount = selectedIngredientParent.childCount;
             if (cookedIngredients.Count < requiredCount)
             {
-                NaengmyeonGame.Naengmyeon.GamePlay.instance.ShowAlert($"재료를 {requiredCount}개 선택해 주세요.");
+                Naengmyeon.GamePlay.instance.ShowAlert($"재료를 {requiredCount}개 선택해 주세요.");
                 return;
             }
 
-            NaengmyeonGame.Naengmyeon.GamePlay.instance.OnClickNextStep();
+            Naengmyeon.GamePlay.instance.OnClickNextStep();
         }
 
         /// <summary>점수표 조합 키의 국물 재료 구간 태그.</summary>

@@ -25,8 +25,8 @@ namespace NaengmyeonGame
             if (stepFinishObject != null)
                 stepFinishObject.SetActive(false);
 
-            if (NaengmyeonGame.Naengmyeon.NaengmyeonGameManager.instance.cookingDuration <= 0)
-                NaengmyeonGame.Naengmyeon.NaengmyeonGameManager.instance.cookingDuration = 10;
+            if (Naengmyeon.NaengmyeonGameManager.instance.cookingDuration <= 0)
+                Naengmyeon.NaengmyeonGameManager.instance.cookingDuration = 10;
 
             ApplyIngredientVariantTriggerFromStep1();
 
@@ -38,7 +38,7 @@ namespace NaengmyeonGame
         {
             if (cookingPotAnimator == null) return;
 
-            GameStep_1 step1 = NaengmyeonGame.Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_1>(true);
+            GameStep_1 step1 = Naengmyeon.GamePlay.instance.GetComponentInChildren<GameStep_1>(true);
             if (step1 == null || step1.cookedIngredients == null || step1.cookedIngredients.Count == 0) return;
 
             var c = step1.cookedIngredients;
@@ -66,7 +66,7 @@ namespace NaengmyeonGame
             cookingProgressSlider.value = 0;
 
             float elapsedTime = 0f;
-            float duration = NaengmyeonGame.Naengmyeon.NaengmyeonGameManager.instance.cookingDuration;
+            float duration = Naengmyeon.NaengmyeonGameManager.instance.cookingDuration;
 
             while (elapsedTime < duration)
             {
@@ -93,7 +93,7 @@ namespace NaengmyeonGame
             if (stepFinishObject != null)
                 StartCoroutine(CoShowFinishThenAdvance());
             else
-                NaengmyeonGame.Naengmyeon.GamePlay.instance.OnClickNextStep();
+                Naengmyeon.GamePlay.instance.OnClickNextStep();
         }
 
         // 요리 멈추기 -> 다음 스텝으로
@@ -111,7 +111,7 @@ namespace NaengmyeonGame
             yield return new WaitForSeconds(stepFinishDisplayDuration);
             stepFinishObject.SetActive(false);
             _isAdvancingStep = false;
-            NaengmyeonGame.Naengmyeon.GamePlay.instance.OnClickNextStep();
+            Naengmyeon.GamePlay.instance.OnClickNextStep();
         }
 
         /// <summary>국물 끓이기 슬라이더 구간 태그(B1/B2). 점수표 메시지 매칭에 사용.</summary>
