@@ -15,27 +15,6 @@ namespace Host.Scenes
         static readonly string[] Noodles = { "메밀면", "전분면", "칡면" };
         static readonly string[] Toppings = { "삶은 달걀", "자른 파", "무채", "삶은 고기", "오이", "사탕" };
 
-        // A row of choice buttons, each with its picture, its name and the Mask/Selected mark.
-        static GameObject Choices(SceneBuilder b, GameObject parent, string name, string item, int count, float y)
-        {
-            GameObject row = b.Ui(name, parent, 0, y, 1600, 300);
-            for (int i = 0; i < count; i++)
-            {
-                Button button = b.Button(item + (i + 1), row, -675 + 300 * (i % 5), i < 5 ? 80 : -80, null, null);
-                b.Ui("Picture", button.gameObject, 0, 10, 100, 100).AddComponent<RawImage>();
-                b.Text("Name", button.gameObject, "", 0, -50, 280, 40);
-                b.Image("Selected", b.Ui("Mask", button.gameObject, 0, 0, 300, 100), 0, 0, 300, 100);
-            }
-            return row;
-        }
-
-        static Transform Slots(SceneBuilder b, GameObject parent, string name, string item, int count)
-        {
-            GameObject slots = b.Ui(name, parent, 0, -250, 800, 150);
-            for (int i = 0; i < count; i++) b.Ui(item + (i + 1), slots, -(count - 1) * 100 + 200 * i, 0, 150, 150).AddComponent<RawImage>();
-            return slots.transform;
-        }
-
         static Animator Boiling(SceneBuilder b, GameObject step, params string[] triggers)
         {
             GameObject pot = b.Image("Pot", step, 0, 0, 600, 500).gameObject;
@@ -56,9 +35,9 @@ namespace Host.Scenes
             var gamePlay = b.Add<GamePlay>(play);
 
             GameObject s1 = b.Ui("Step1", play);
-            GameObject ingredients = Choices(b, s1, "IngredientButtons", "Ingredient", Ingredients.Length, 200);
+            GameObject ingredients = b.Choices("IngredientButtons", s1, "Ingredient", Ingredients.Length, 200);
             var step1 = b.Add<GameStep_1>(s1, ("ingredientButtonParent", ingredients.transform),
-                ("selectedIngredientParent", Slots(b, s1, "SelectedIngredients", "Picked", 3)),
+                ("selectedIngredientParent", b.Slots("SelectedIngredients", s1, "Picked", 3)),
                 ("ingredientResources", Ingredients.Select(n => new GameStep_1.IngredientResource { name = n, image = new Texture2D(n, 100, 100) }).ToList()));
             b.Button("Step1NextButton", s1, 800, -450, step1, "OnClickNextStep");
             b.Button("Step1ClearButton", s1, 500, -450, step1, "OnClickClearSelectedIngredient");
@@ -71,7 +50,7 @@ namespace Host.Scenes
             b.Button("Step2StopButton", s2, 700, -400, step2, "OnClickStopCooking");
 
             GameObject s3 = b.Ui("Step3", play);
-            GameObject noodles = Choices(b, s3, "NoodleButtons", "Noodle", Noodles.Length, 100);
+            GameObject noodles = b.Choices("NoodleButtons", s3, "Noodle", Noodles.Length, 100);
             foreach (Transform button in noodles.transform)
                 button.GetComponentInChildren<TMPro.TextMeshProUGUI>().text = Noodles[button.GetSiblingIndex()];
             var step3 = b.Add<GameStep_3>(s3, ("noodleTypeButtonParent", noodles.transform));
@@ -84,9 +63,9 @@ namespace Host.Scenes
             b.Button("Step3_2StopButton", s32, 700, -400, step3_2, "OnClickStopCooking");
 
             GameObject s4 = b.Ui("Step4", play);
-            GameObject toppings = Choices(b, s4, "ToppingButtons", "Topping", Toppings.Length, 200);
+            GameObject toppings = b.Choices("ToppingButtons", s4, "Topping", Toppings.Length, 200);
             var step4 = b.Add<GameStep_4>(s4, ("decorationButtonParent", toppings.transform),
-                ("selectedDecorationParent", Slots(b, s4, "SelectedToppings", "Topped", 2)),
+                ("selectedDecorationParent", b.Slots("SelectedToppings", s4, "Topped", 2)),
                 ("decorationResources", Toppings.Select(n => new GameStep_4.DecorationResource { name = n, image = new Texture2D(n, 100, 100) }).ToList()));
             b.Button("FinishButton", s4, 800, -450, step4, "OnClickFinish");
             b.Button("Step4ClearButton", s4, 500, -450, step4, "OnClickClearSelectedDecoration");
