@@ -66,6 +66,7 @@ namespace HomeComing
 
         // 마일스톤마다 중력(fallAcceleration) 증가
         private float currentFallAcceleration = 0f;  // 현재 낙하 가속도 (난이도 추적용)
+        private float baseFallAcceleration = 0f;     // SetSetting으로 설정된 기본 낙하 가속도 (라운드 시작 시 복귀)
         private const float FALL_ACCEL_INCREMENT_PER_MILESTONE = 0.1f;  // 각 마일스톤에서 증가량
 
         // 마일스톤마다 회복력(balanceRecoveryRate) 증가
@@ -146,12 +147,13 @@ namespace HomeComing
                 {
                     characterController.SetFallAcceleration(fallAcceleration);
                     currentFallAcceleration = fallAcceleration;  // 초기값 저장
+                    baseFallAcceleration = fallAcceleration;
                 }
             }
             // 배경 스크롤 속도 설정
             if (backgroundController != null)
             {
-                backgroundController.SetScrollSpeed(backgroundSpeed);
+                backgroundController.SetScrollSpeed(this.backgroundSpeed);
             }
         }
 
@@ -163,6 +165,7 @@ namespace HomeComing
             elapsedTime = 0f;
             currentDistance = 0f;
             balanceRecoveryRate = baseBalanceRecoveryRate; // 라운드 시작 시 기본 복원력 값으로 복귀 (0.5씩 상승하는 난이도)
+            currentFallAcceleration = baseFallAcceleration;
             gameStarted = false;
             isGameCleared = false;
             isGameOverInProgress = false;
@@ -224,6 +227,7 @@ namespace HomeComing
             {
                 // 라운드 시작 시 항상 기본 복원력 값으로 리셋됨
                 characterController.SetSettings(balanceRecoveryRate);
+                characterController.SetFallAcceleration(currentFallAcceleration);
                 characterController.StopGame(); // 게임 시작 전 초기 상태로 설정
             }
             if (backgroundController != null)
