@@ -282,7 +282,7 @@ namespace Host
                     case InputField f: sb.Append($" [input \"{f.text}\"]"); break;
                 }
             }
-            if (t is RectTransform rt && g.components.Any(c => c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly))
+            if (t is RectTransform rt && g.components.Any(c => c is Collider2D || c is MonoBehaviour && c.GetType().Assembly != typeof(Engine).Assembly))
             {
                 sb.Append($" @({rt.anchoredPosition.x:0}, {rt.anchoredPosition.y:0})");
                 float z = rt.localEulerAngles.z > 180f ? rt.localEulerAngles.z - 360f : rt.localEulerAngles.z;
