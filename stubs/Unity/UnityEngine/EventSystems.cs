@@ -62,6 +62,30 @@ namespace UnityEngine.EventSystems
         }
     }
 
+    public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
+
+    // The scene's calls on pointer events of an object (the scene adds its entries).
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Fire(EventTriggerType id, BaseEventData data)
+        {
+            foreach (Entry e in triggers.Where(t => t.eventID == id)) e.callback.Invoke(data);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) => Fire(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Fire(EventTriggerType.PointerUp, eventData);
+    }
+
     public class EventSystem : UIBehaviour
     {
         static EventSystem currentValue;

@@ -26,8 +26,10 @@ namespace UnityEngine.Events
             {
                 if (target == null) continue;
                 object[] a = args.Length > 0 ? args : eventArgs;
-                MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == a.Length);
+                var methods = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(x => x.Name == method);
+                // A method without parameters takes the call and drops the event's argument, as Unity's void listeners do.
+                MethodInfo m = methods.FirstOrDefault(x => x.GetParameters().Length == a.Length) ?? methods.FirstOrDefault(x => x.GetParameters().Length == 0);
+                if (m != null && m.GetParameters().Length == 0) a = Array.Empty<object>();
                 if (m == null)
                 {
                     Debug.LogError($"Persistent call {target.GetType().Name}.{method} not found");

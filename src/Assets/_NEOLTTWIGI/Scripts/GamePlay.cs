@@ -123,6 +123,12 @@ public class GamePlay : MonoBehaviour
         gameState = PlayState.GameOver;
     }
 
+    // 화면을 떠나면 타이머 코루틴이 멈추므로, 다음 StartGame이 타이머와 점수를 새로 시작하게 합니다
+    private void OnDisable()
+    {
+        gameState = PlayState.GameOver;
+    }
+
     #region score
     public int score = 0; 
     public int consecutiveSuccesses = 0;
@@ -322,7 +328,7 @@ public class GamePlay : MonoBehaviour
         if (consecutiveSuccesses >= 5)
         {
             addedScore += 100; 
-            score += addedScore;
+            score += 100;
             consecutiveSuccesses = 0; // 연속 성공 횟수 초기화
         }
         UpdateScoreText(addedScore);
