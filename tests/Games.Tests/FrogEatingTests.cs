@@ -16,7 +16,6 @@ namespace Games.Tests
         // Steers the frog under the lowest falling item of the kind until its number floats up.
         static bool Catch(Game g, string kind, string number)
         {
-            string held = null;
             for (float t = 0; t < 40; t += 0.05f)
             {
                 if (Popups(g).Contains(number)) break;
@@ -25,12 +24,10 @@ namespace Games.Tests
                     .OrderBy(i => i.localPosition.y).FirstOrDefault();
                 float dx = item == null ? 0 : item.localPosition.x - g.Obj("Frog").transform.localPosition.x;
                 string key = dx > 20 ? "RightArrow" : dx < -20 ? "LeftArrow" : null;
-                if (key != held && held != null) g.Do("release " + held);
-                if (key != held && key != null) g.Do("hold " + key);
-                held = key;
+                g.Steer(key);
                 g.Do("wait 0.05");
             }
-            if (held != null) g.Do("release " + held);
+            g.Steer(null);
             return Popups(g).Contains(number);
         }
 

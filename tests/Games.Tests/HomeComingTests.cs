@@ -14,16 +14,13 @@ namespace Games.Tests
         static Game Walk(Game g, float seconds, System.Func<bool> done = null)
         {
             var walker = g.Get<HomeComing.CharacterController>("Walker");
-            string held = null;
             for (float t = 0; t < seconds && !(done?.Invoke() ?? false); t += 0.1f)
             {
                 string key = walker.CurrentTilt > 0.02f ? "RightArrow" : walker.CurrentTilt < -0.02f ? "LeftArrow" : null;
-                if (key != held && held != null) g.Do("release " + held);
-                if (key != held && key != null) g.Do("hold " + key);
-                held = key;
+                g.Steer(key);
                 g.Do("wait 0.1");
             }
-            return held == null ? g : g.Do("release " + held);
+            return g.Steer(null);
         }
 
         static float Distance(Game g) => g.Get<Slider>("DistanceSlider").value;

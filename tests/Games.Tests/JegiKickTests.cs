@@ -14,21 +14,14 @@ namespace Games.Tests
         static bool KickWhenClose(Game g, float seconds = 8f)
         {
             float lastY = g.Pos("Jegi").y;
-            string held = null;
             for (int i = 0; i < seconds * 60; i++)
             {
                 Vector2 jegi = g.Pos("Jegi"), character = g.Pos("Character");
                 string want = jegi.x < character.x - 8 ? "LeftArrow" : jegi.x > character.x + 8 ? "RightArrow" : null;
-                if (want != held)
-                {
-                    if (held != null) g.Do("release " + held);
-                    if (want != null) g.Do("hold " + want);
-                    held = want;
-                }
+                g.Steer(want);
                 if (jegi.y < lastY && Vector2.Distance(jegi, character) <= 40f)
                 {
-                    if (held != null) g.Do("release " + held);
-                    g.Do("key Space");
+                    g.Steer(null).Do("key Space");
                     return true;
                 }
                 lastY = jegi.y;

@@ -16,18 +16,15 @@ namespace Games.Tests
         // Keeps the character under the lowest songpyeon of the kind (or away from all when avoiding) for the given time.
         static Game Chase(Game g, float seconds, bool bad)
         {
-            string held = null;
             for (float t = 0; t < seconds && g.Active("Play") && !g.Active("Result"); t += 0.05f)
             {
                 Transform target = Falling(g, bad).Where(s => s.localPosition.y > -380).OrderBy(s => s.localPosition.y).FirstOrDefault();
                 float dx = target == null ? 0 : target.localPosition.x - g.Obj("Character").transform.localPosition.x;
                 string key = dx > 30 ? "RightArrow" : dx < -30 ? "LeftArrow" : null;
-                if (key != held && held != null) g.Do("release " + held);
-                if (key != held && key != null) g.Do("hold " + key);
-                held = key;
+                g.Steer(key);
                 g.Do("wait 0.05");
             }
-            return held == null ? g : g.Do("release " + held);
+            return g.Steer(null);
         }
 
         [Fact]

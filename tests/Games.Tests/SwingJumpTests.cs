@@ -17,8 +17,7 @@ namespace Games.Tests
         static void SwingAndJump(Game g)
         {
             float last = Angle(g), highest = 0f;
-            string held = "RightArrow";
-            g.Do("hold RightArrow");
+            g.Steer("RightArrow");
             for (int i = 0; i < 1200; i++)
             {
                 g.Do("wait 0.0167");
@@ -27,11 +26,10 @@ namespace Games.Tests
                 string want = a >= last ? "RightArrow" : "LeftArrow";
                 if (highest > 60f && a > 40f && a < 50f && a > last)
                 {
-                    g.Do("release " + held, "key Space");
+                    g.Steer(null).Do("key Space");
                     return;
                 }
-                if (want != held) g.Do("release " + held, "hold " + want);
-                held = want;
+                g.Steer(want);
                 last = a;
             }
             Assert.Fail("the swing never got high enough");

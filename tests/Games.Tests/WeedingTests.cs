@@ -14,7 +14,6 @@ namespace Games.Tests
         // until the stage popup shows or the time is up.
         static Game Weed(Game g, float seconds)
         {
-            string held = null;
             for (float t = 0; t < seconds && !g.Active("StepPopup"); t += 0.05f)
             {
                 Vector2 me = At(g.Obj("Character"));
@@ -29,13 +28,11 @@ namespace Games.Tests
                         : System.Math.Abs(d.x) > 60 ? (d.x > 0 ? "RightArrow" : "LeftArrow")
                         : System.Math.Abs(d.y) > 60 ? (d.y > 0 ? "UpArrow" : "DownArrow") : "Space";
                 }
-                if (key != held && held != null) g.Do("release " + held);
-                if (key == "Space") g.Do("key Space", "wait 0.5");
-                else if (key != held && key != null) g.Do("hold " + key);
-                held = key == "Space" ? null : key;
+                if (key == "Space") g.Steer(null).Do("key Space", "wait 0.5");
+                else g.Steer(key);
                 g.Do("wait 0.05");
             }
-            return held == null ? g : g.Do("release " + held);
+            return g.Steer(null);
         }
 
         [Fact]
