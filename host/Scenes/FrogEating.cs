@@ -37,15 +37,14 @@ namespace Host.Scenes
             frog.AddComponent<Rigidbody2D>().isKinematic = true;
             Slider life = b.Ui("LifeSlider", play, 0, 480, 800, 40).AddComponent<Slider>();
             b.Text("LifeText", life.gameObject, "", 0, 0, 100);
-            GameObject joystick = b.Image("Joystick", play, -750, -400, 200, 200).gameObject;
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -750, -400, 200);
             var gamePlay = b.Add<GamePlay>(play, ("timeText", b.Text("TimeText", play, "", -600, 480, 400)),
                 ("scoreText", b.Text("ScoreText", play, "", 600, 480, 200)),
                 ("countdownText", b.Ui("CountdownText", play, 0, 100, 400, 200).AddComponent<Text>()),
                 ("character", (RectTransform)frog.transform), ("animator", b.Animator(frog, ("Idle", 1f), ("Clear", 0.5f), ("Fail", 0.5f))),
                 ("songpyeonUIPrefab", item), ("canvasTransform", (RectTransform)field.transform),
                 ("scoreTextPrefab", floating), ("scoreParentTransform", (RectTransform)b.Ui("Scores", play).transform),
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("joystickButtons", new[] { joystick }), ("lifeSlider", life));
+                ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject }), ("lifeSlider", life));
             b.Button("PlayManualButton", play, 300, 480, manager, "OnManualButton");
             b.Button("RestartButton", play, 600, -480, gamePlay, "OnRestartButton");
             b.Button("ExitButton", play, 850, -480, gamePlay, "OnExitButton");

@@ -15,13 +15,6 @@ namespace Host.Scenes
         static Animator Thresher(SceneBuilder b, string name, GameObject parent, float x, float y) =>
             b.Animator(b.Image(name, parent, x, y, 300, 300).gameObject, ("Idle", 1f), ("LeftHand", 0.2f), ("RightHand", 0.2f), ("UpDown", 0.2f));
 
-        static GameObject Joystick(SceneBuilder b, string name, GameObject parent, float x)
-        {
-            GameObject joystick = b.Image(name, parent, x, -400, 200, 200).gameObject;
-            b.Add<UltimateJoystick>(joystick);
-            return joystick;
-        }
-
         internal static void Build(SceneBuilder b, GameMode mode)
         {
             GameObject canvas = b.Canvas();
@@ -36,17 +29,17 @@ namespace Host.Scenes
             var gamePlay = b.Add<GamePlay>(play, ("gameMode", mode));
 
             GameObject single = b.Ui("SinglePlayer", play);
-            GameObject joystick = Joystick(b, "Joystick", single, -700);
+            UltimateJoystick joystick = b.Joystick("Joystick", single, -700, -400, 200);
             Button space = b.Button("SpaceButton", single, 700, -400, gamePlay, "OnSpaceButtonClick");
             b.Add<GamePlay>(play, ("singlePlayerGroup", single), ("grainCountText", b.Text("GrainCount", single, "", 0, 300, 300)),
                 ("leftRightIcon", b.Image("LeftRightIcon", single, -300, 400, 100, 100).gameObject),
                 ("spaceIcon", b.Image("SpaceIcon", single, -300, 400, 100, 100).gameObject),
                 ("remainingTimeText", b.Text("RemainingTime", single, "", 600, 480, 400)), ("cooltimeStatusText", b.Text("Cooltime", single, "", 0, 400, 500)),
                 ("threshAnimator", Thresher(b, "Sack", single, 200, 0)), ("handAnimator", Thresher(b, "Hand", single, -200, 0)),
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("joystickButtons", new[] { joystick, space.gameObject }));
+                ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject, space.gameObject }));
 
             GameObject two = b.Ui("TwoPlayer", play);
-            GameObject p1Joystick = Joystick(b, "JoystickP1", two, -800), p2Joystick = Joystick(b, "JoystickP2", two, 400);
+            UltimateJoystick p1Joystick = b.Joystick("JoystickP1", two, -800, -400, 200), p2Joystick = b.Joystick("JoystickP2", two, 400, -400, 200);
             Button p1Space = b.Button("SpaceButtonP1", two, -400, -400, gamePlay, "OnSpaceButtonClick2P", 0);
             Button p2Space = b.Button("SpaceButtonP2", two, 800, -400, gamePlay, "OnSpaceButtonClick2P", 1);
             GameObject startSign = b.Image("StartSign", two, 0, 100, 600, 300).gameObject;
@@ -63,10 +56,10 @@ namespace Host.Scenes
                 ("roundresultText", b.Text("RoundResultText", overlay, "", 0, 0, 900, 400)),
                 ("grainCountTextP1_2P", b.Text("GrainCountP1", two, "", -500, 250, 300)),
                 ("threshAnimatorP1_2P", Thresher(b, "SackP1", two, -300, 0)), ("handAnimatorP1_2P", Thresher(b, "HandP1", two, -650, 0)),
-                ("joystickP1_2P", p1Joystick.GetComponent<UltimateJoystick>()), ("joystickButtonsP1_2P", new[] { p1Joystick, p1Space.gameObject }),
+                ("joystickP1_2P", p1Joystick), ("joystickButtonsP1_2P", new[] { p1Joystick.gameObject, p1Space.gameObject }),
                 ("grainCountTextP2", b.Text("GrainCountP2", two, "", 500, 250, 300)),
                 ("threshAnimatorP2", Thresher(b, "SackP2", two, 650, 0)), ("handAnimatorP2", Thresher(b, "HandP2", two, 300, 0)),
-                ("joystickP2", p2Joystick.GetComponent<UltimateJoystick>()), ("joystickButtonsP2", new[] { p2Joystick, p2Space.gameObject }));
+                ("joystickP2", p2Joystick), ("joystickButtonsP2", new[] { p2Joystick.gameObject, p2Space.gameObject }));
             b.Button("PlayManualButton", play, 850, 380, gamePlay, "OnShowManual");
             b.Button("RestartButton", play, 600, -480, gamePlay, "OnRestartButton");
             b.Button("ExitButton", play, 850, -480, gamePlay, "OnExitButton");

@@ -36,8 +36,7 @@ namespace Host.Scenes
 
             GameObject trophy = b.Image("Trophy", play, 1200, -150, 200, 200).gameObject;
             GameObject popup = b.Image("GiftPopup", play, 0, 100, 800, 500).gameObject;
-            GameObject joystick = b.Image("Joystick", play, -700, -350, 250, 250).gameObject;
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -700, -350, 250);
             b.Add<GamePlay>(play, ("distanceSlider", b.Ui("DistanceSlider", play, 0, 450, 1200, 40).AddComponent<Slider>()),
                 ("distanceText", b.Text("DistanceText", play, "", 0, 380, 300)),
                 ("characterController", character), ("backgroundController", background), ("characterAnimator", animator),
@@ -48,7 +47,7 @@ namespace Host.Scenes
                 ("giftAcquisitionPopupChildren", Gifts.Select(g => b.Image(g, popup, 0, 50, 300, 300).transform).ToArray()),
                 ("giftAcquisitionDistanceText", b.Text("GiftDistanceText", popup, "", 0, 200, 600)),
                 ("giftAcquisitionItemText", b.Text("GiftItemText", popup, "", 0, -180, 600)),
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("joystickButtons", new[] { joystick }));
+                ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject }));
             var gamePlay = play.GetComponent<GamePlay>();
             b.Button("RestartButton", play, 500, 450, gamePlay, "OnRestartButton");
             b.Button("ExitButton", play, 800, 450, gamePlay, "OnExitButton");

@@ -25,11 +25,10 @@ namespace Host.Scenes
                 b.Image("Heart2", play, -790, 480, 60, 60).gameObject,
                 b.Image("Heart3", play, -720, 480, 60, 60).gameObject,
             };
-            GameObject joystick = b.Ui("Joystick", play, -700, -350, 300, 300);
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -700, -350, 300);
             GameObject characterObject = b.Image("Character", play, 0, -350, 200, 300).gameObject;
             b.Animator(characterObject, ("PlayAni", 0.5f));
-            var character = b.Add<Character>(characterObject, ("joystick", joystick.GetComponent<UltimateJoystick>()));
+            var character = b.Add<Character>(characterObject, ("joystick", joystick));
             var jegi = b.Add<Jegi>(b.Image("Jegi", play, 0, 300, 80, 80).gameObject);
             GameObject scoreParent = b.Ui("ScoreParent", play);
             b.Button("PlayManualButton", play, 860, 480, manager, "OnManualButton");
@@ -40,7 +39,7 @@ namespace Host.Scenes
 
             var gamePlay = b.Add<GamePlay>(play,
                 ("scoreText", score), ("hearts", hearts), ("character", character), ("jegi", jegi),
-                ("scoreParent", scoreParent.transform), ("joystickButtons", new[] { joystick }), ("scorePrefab", scorePrefab));
+                ("scoreParent", scoreParent.transform), ("joystickButtons", new[] { joystick.gameObject }), ("scorePrefab", scorePrefab));
 
             GameObject resultObject = b.Ui("Result", canvas);
             var result = b.Add<Result>(resultObject,

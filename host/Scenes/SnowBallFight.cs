@@ -34,8 +34,7 @@ namespace Host.Scenes
             Slider speedSlider = b.Ui("SnowballSpeedSlider", play, -700, 480, 300, 30).AddComponent<Slider>();
             speedSlider.maxValue = 1000;
             b.Text("Label", speedSlider.gameObject, "", 0, 35, 300);
-            GameObject joystick = b.Image("Joystick", play, -750, -400, 200, 200).gameObject;
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -750, -400, 200);
             var gamePlay = b.Add<GamePlay>(play, ("timeText", b.Text("TimeText", play, "", 0, 480, 400)),
                 ("character", (RectTransform)character.transform), ("gameArea", (RectTransform)area.transform),
                 ("snowballUIPrefab", snowball), ("canvasTransform", (RectTransform)arena.transform),
@@ -43,7 +42,7 @@ namespace Host.Scenes
                 ("frozenSign", b.Ui("FrozenSign", play, 0, 420, 300, 20).AddComponent<Slider>()),
                 ("snowballIntervalText", b.Text("SnowballIntervalText", play, "", -700, 380, 400, 140)),
                 ("snowballMoveSpeedSlider", speedSlider), ("frozenBackground", b.Image("FrozenBackground", play, 0, 0, 1600, 800).gameObject),
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("joystickButtons", new[] { joystick }));
+                ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject }));
             b.Button("PlayManualButton", play, 300, 480, manager, "OnManualButton");
             b.Button("RestartButton", play, 600, -480, gamePlay, "OnRestartButton");
             b.Button("ExitButton", play, 850, -480, gamePlay, "OnExitButton");

@@ -39,8 +39,7 @@ namespace Host.Scenes
             b.Image("Eating", character, 0, 0, 200, 150, false);
             character.AddComponent<BoxCollider2D>().size = new Vector2(200, 150);
             character.AddComponent<Rigidbody2D>().isKinematic = true;
-            GameObject joystick = b.Image("Joystick", play, -750, -400, 200, 200).gameObject;
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -750, -400, 200);
             var gamePlay = b.Add<GamePlay>(play, ("timeText", b.Text("TimeText", play, "", -600, 480, 400)),
                 ("scoreText", b.Text("ScoreText", play, "", 600, 480, 200)),
                 ("countdownText", b.Ui("CountdownText", play, 0, 100, 400, 200).AddComponent<Text>()),
@@ -48,7 +47,7 @@ namespace Host.Scenes
                 ("hearts", Enumerable.Range(1, 3).Select(i => b.Image("Heart" + i, play, 250 + 90 * i, 480, 80, 80).gameObject).ToArray()),
                 ("songpyeonUIPrefab", songpyeon), ("canvasTransform", (RectTransform)field.transform),
                 ("scoreTextPrefab", floating), ("scoreParentTransform", (RectTransform)b.Ui("Scores", play).transform),
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("joystickButtons", new[] { joystick }));
+                ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject }));
             b.Button("ExitButton", play, 850, -480, gamePlay, "OnExitButton");
 
             GameObject over = b.Ui("Result", canvas);

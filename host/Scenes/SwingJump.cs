@@ -33,16 +33,15 @@ namespace Host.Scenes
             b.Add<Shoes>(shoe);
 
             GameObject play = b.Ui("Play", canvas);
-            GameObject joystick = b.Ui("Joystick", play, -700, -350, 300, 300);
-            b.Add<UltimateJoystick>(joystick);
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -700, -350, 300);
             var character = b.Add<Character>(swing,
-                ("joystick", joystick.GetComponent<UltimateJoystick>()), ("canvas", characterCanvas.GetComponent<Canvas>()),
+                ("joystick", joystick), ("canvas", characterCanvas.GetComponent<Canvas>()),
                 ("jumpObjectPrefab", shoe), ("spawnPoint", seat.transform));
             Button jump = b.Button("JumpButton", play, 700, -350, character, "OnPlayButton");
             var gamePlay = b.Add<GamePlay>(play,
                 ("character", character), ("characterCanvas", characterCanvas),
                 ("stepText", b.Text("StepText", play, "", -200, 450)), ("targetDistanceText", b.Text("TargetDistanceText", play, "", 100, 450)),
-                ("resultText", b.Text("ResultText", play, "", 0, 100)), ("joystickButtons", new[] { joystick, jump.gameObject }));
+                ("resultText", b.Text("ResultText", play, "", 0, 100)), ("joystickButtons", new[] { joystick.gameObject, jump.gameObject }));
 
             GameObject resultObject = b.Ui("Result", canvas);
             var result = b.Add<Result>(resultObject,

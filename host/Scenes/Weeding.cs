@@ -39,9 +39,8 @@ namespace Host.Scenes
             var reach = character.AddComponent<BoxCollider2D>();
             reach.size = new Vector2(250, 250);
             reach.isTrigger = true;
-            GameObject joystick = b.Image("Joystick", play, -750, -400, 200, 200).gameObject;
-            b.Add<UltimateJoystick>(joystick);
-            var gameCharacter = b.Add<GameCharacter>(character, ("joystick", joystick.GetComponent<UltimateJoystick>()));
+            UltimateJoystick joystick = b.Joystick("Joystick", play, -750, -400, 200);
+            var gameCharacter = b.Add<GameCharacter>(character, ("joystick", joystick));
             Button swingButton = b.Button("SwingButton", play, 750, -400, gameCharacter, "OnPlayButton");
             b.Button("PlayManualButton", play, 850, 250, manager, "OnManualButton");
 
@@ -61,7 +60,7 @@ namespace Host.Scenes
                 ("timeSlider", b.Ui("TimeSlider", play, 500, 380, 600, 30).AddComponent<Slider>()), ("timeText", b.Text("TimeText", play, "", 800, 380, 200)),
                 ("character", gameCharacter), ("weedPrefab", weed), ("weedParent", weeds.transform), ("resultPanel", stepResult),
                 ("clearImage", b.Sprite("count_clear")), ("defaultImage", b.Sprite("count_default")),
-                ("joystickButtons", new[] { joystick, swingButton.gameObject }), ("spawnAreas", areas));
+                ("joystickButtons", new[] { joystick.gameObject, swingButton.gameObject }), ("spawnAreas", areas));
 
             GameObject over = b.Ui("Result", canvas);
             var result = b.Add<ResultManager>(over, ("totalTimeText", b.Text("TotalTime", over, "", 0, 100, 800, 160)));
