@@ -1,8 +1,6 @@
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -97,12 +95,7 @@ namespace Games.Tests
         [Fact]
         public void TheManualPausesAndTheSettingSetsTheSpawnInterval()
         {
-            string root = Path.Combine(Path.GetTempPath(), "apple-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "ApplePicking"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "ApplePicking", "setting.txt"), "spawn_interval = 0.25\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/ApplePicking/setting.txt", "spawn_interval = 0.25\n"))
             {
                 var g = new Game("ApplePicking").Do("click StartButton", "wait 5");
                 Assert.InRange(g.Obj("Orchard").transform.childCount - 2, 4, 5);
@@ -117,10 +110,6 @@ namespace Games.Tests
                 Assert.True(g.Obj("Orchard").transform.childCount <= apples);
                 g.Do("click ManualCloseButton", "wait 2");
                 Assert.NotEqual(time, g.Text("TimeText"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
 

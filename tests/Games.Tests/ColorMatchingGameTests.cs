@@ -1,9 +1,7 @@
-using System.IO;
 using System.Linq;
 using ColorMatchingGame;
 using Host;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -115,24 +113,15 @@ namespace Games.Tests
         [Fact]
         public void TheSettingsFileSetsTheColumnsAndMessages()
         {
-            string root = Path.Combine(Path.GetTempPath(), "matching-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "MatchingGame"));
             string[] drinks = { "dugeonju", "gukhaju", "changpoju", "aengduhwachae", "dosoju" };
-            File.WriteAllLines(Path.Combine(root, "StreamingAssets", "MatchingGame", "setting.txt"),
-                new[] { "cylinder_count | 6" }.Concat(drinks.Select(d => $"stage_result_{d}={d} 완성")));
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/MatchingGame/setting.txt",
+                string.Join("\n", new[] { "cylinder_count | 6" }.Concat(drinks.Select(d => $"stage_result_{d}={d} 완성")))))
             {
                 var g = new Game("ColorMatchingGame").Do("click StartButton");
                 Assert.Equal(6, Columns(g).Length);
                 ItemType target = Target(g);
                 ClearStage(g);
                 Assert.Equal(drinks[(int)target] + " 완성", g.Text("StageResultMessage"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

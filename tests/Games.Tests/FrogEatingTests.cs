@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -78,12 +77,7 @@ namespace Games.Tests
         [Fact]
         public void TheManualPausesTheFallAndTheSettingsSetTheSpeeds()
         {
-            string root = Path.Combine(Path.GetTempPath(), "frog-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "FrogEating"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "FrogEating", "setting.txt"), "fall_speed=100\ncharacter_speed=300\ncharacter_size=2\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/FrogEating/setting.txt", "fall_speed=100\ncharacter_speed=300\ncharacter_size=2\n"))
             {
                 var g = new Game("FrogEating").Do("click StartButton", "wait 5", "click PlayManualButton");
                 Assert.True(g.Active("Manual"));
@@ -98,10 +92,6 @@ namespace Games.Tests
                 g.Do("hold RightArrow", "wait 1", "release RightArrow");
                 Assert.InRange(g.Obj("Frog").transform.localPosition.x, 295, 315);
                 Assert.Equal(new Vector3(2, 2, 1), g.Obj("Frog").transform.localScale);
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
 

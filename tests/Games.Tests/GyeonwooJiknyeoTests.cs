@@ -1,8 +1,6 @@
-using System.IO;
 using System.Linq;
 using PelveTia.GyeonwooJiknyeo;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -94,23 +92,14 @@ namespace Games.Tests
             Assert.True(g.Active("Key1"));
             Assert.Equal("남은시간 0분 30초", g.Text("TimeText"));
 
-            string root = Path.Combine(Path.GetTempPath(), "gyeonwoo-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "GyeonwooJiknyeo"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "GyeonwooJiknyeo", "setting.txt"),
-                "# 1 스테이지\n# bgm=새타령 | timelimit=1분 5초 | playbackspeed=2\n⊙ ⊙ ↓ ↓ ←\n# bgm=새타령 | timelimit=1분 5초 | playbackspeed=2\n⊙ ⊙ ↓ ↓ ←\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/GyeonwooJiknyeo/setting.txt",
+                "# 1 스테이지\n# bgm=새타령 | timelimit=1분 5초 | playbackspeed=2\n⊙ ⊙ ↓ ↓ ←\n# bgm=새타령 | timelimit=1분 5초 | playbackspeed=2\n⊙ ⊙ ↓ ↓ ←\n"))
             {
                 g = new Game("GyeonwooJiknyeo").Do("click StartButton");
                 Assert.Equal("남은시간 1분 5초", g.Text("TimeText"));
                 Assert.Equal("BGM: 새타령", g.Text("BgmText"));
                 Assert.EndsWith("2배속", g.Text("StageText"));
                 Assert.Equal(new[] { "Space", "Space", "DownArrow", "DownArrow", "LeftArrow" }, Enumerable.Range(0, 5).Select(k => Key(g, k)));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -114,27 +113,20 @@ namespace Games.Tests
         [Fact]
         public void TheSettingsChangeTheSpeedsAndAMissingSpeedKeepsTheRoadMoving()
         {
-            string root = Path.Combine(Path.GetTempPath(), "homecoming-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "HomeComing"));
-            string file = Path.Combine(root, "StreamingAssets", "HomeComing", "setting.txt");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            const string file = "StreamingAssets/HomeComing/setting.txt";
+            using (Game.Data(file, "background_speed=300\nbalance_recovery_rate=8\nfall_acceleration=2\n"))
             {
-                File.WriteAllText(file, "background_speed=300\nbalance_recovery_rate=8\nfall_acceleration=2\n");
                 var g = new Game("HomeComing").Do("click StartButton", "wait 2");
                 Assert.InRange(g.Pos("Tile0").x, -620, -600);
                 Assert.Equal("쓰러짐 강도 : 2.0", g.Text("FallAccelerationSlider/Label"));
                 g.Do("wait 2.5");
                 Assert.True(g.Active("Result"));
 
-                File.WriteAllText(file, "balance_recovery_rate=8\n");
-                g = new Game("HomeComing").Do("click StartButton", "wait 2");
-                Assert.InRange(g.Pos("Tile0").x, -210, -200);
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
+                using (Game.Data(file, "balance_recovery_rate=8\n"))
+                {
+                    g = new Game("HomeComing").Do("click StartButton", "wait 2");
+                    Assert.InRange(g.Pos("Tile0").x, -210, -200);
+                }
             }
         }
     }

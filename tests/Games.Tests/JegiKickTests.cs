@@ -1,8 +1,6 @@
-using System.IO;
 using System.Linq;
 using JegiKick;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -101,21 +99,12 @@ namespace Games.Tests
             g.Do("wait 1");
             Assert.InRange(g.Pos("Jegi").y, 40f, 60f);
 
-            string root = Path.Combine(Path.GetTempPath(), "jegikick-settings");
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "JegiKick"));
-            File.WriteAllText(Path.Combine(root, "Resources", "JegiKick", "setting.txt"),
-                "min_amplitude | 500\nmax_amplitude | 700\nmove_speed | 0.25\nfall_speed | 100\ncharacter_speed | 200\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("Resources/JegiKick/setting.txt",
+                "min_amplitude | 500\nmax_amplitude | 700\nmove_speed | 0.25\nfall_speed | 100\ncharacter_speed | 200\n"))
             {
                 g = new Game("JegiKick").Do("click StartButton", "hold RightArrow", "wait 1", "release RightArrow", "wait 1");
                 Assert.InRange(g.Pos("Character").x, 190f, 210f);
                 Assert.InRange(g.Pos("Jegi").y, 190f, 210f);
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -98,12 +96,7 @@ namespace Games.Tests
         [Fact]
         public void TheSettingSetsTheBoilingSpeedAndRestartReturnsToTheIntro()
         {
-            string root = Path.Combine(Path.GetTempPath(), "naengmyeon-settings");
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "Naengmyeon"));
-            File.WriteAllText(Path.Combine(root, "Resources", "Naengmyeon", "setting.txt"), "# fast\ncooking_duration=2\ncook_shake_count=30\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("Resources/Naengmyeon/setting.txt", "# fast\ncooking_duration=2\ncook_shake_count=30\n"))
             {
                 var g = new Game("Naengmyeon").Do("click ManualButton");
                 Assert.True(g.Active("Manual"));
@@ -117,10 +110,6 @@ namespace Games.Tests
                 g.Do("click RestartButton");
                 Assert.True(g.Active("Intro"));
                 Assert.False(g.Active("Result"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -59,12 +57,7 @@ namespace Games.Tests
         [Fact]
         public void TheTimeEndsInTheResultAndTheSettingsChangeWindowTimeAndPower()
         {
-            string root = Path.Combine(Path.GetTempPath(), "neolttwigi-settings");
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "Neolttwigi"));
-            File.WriteAllText(Path.Combine(root, "Resources", "Neolttwigi", "setting.txt"), "jumpinput_duration = 1\nplay_duration = 10\nmaxjumppower = 800\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("Resources/Neolttwigi/setting.txt", "jumpinput_duration = 1\nplay_duration = 10\nmaxjumppower = 800\n"))
             {
                 var g = new Game("Neolttwigi").Do("click ManualButton");
                 Assert.True(g.Active("Manual"));
@@ -80,10 +73,6 @@ namespace Games.Tests
                 Assert.Equal("총 1번의 널뛰기에\n성공했어요!", g.Text("ResultCount"));
                 g.Do("click RestartButton");
                 Assert.True(g.Active("Intro"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
 

@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -45,12 +43,7 @@ namespace Games.Tests
         [Fact]
         public void TheSettingSetsTheStirsAndRestartReturnsToTheIntro()
         {
-            string root = Path.Combine(Path.GetTempPath(), "redbean-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "RedBean"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "RedBean", "setting.txt"), "cook_shake_count | 3\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/RedBean/setting.txt", "cook_shake_count | 3\n"))
             {
                 var g = new Game("RedBean").Do("click ManualButton");
                 Assert.True(g.Active("Manual"));
@@ -64,10 +57,6 @@ namespace Games.Tests
                 g.Do("click RestartButton");
                 Assert.True(g.Active("Intro"));
                 Assert.False(g.Active("Result"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

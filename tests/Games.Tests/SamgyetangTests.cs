@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -57,12 +55,7 @@ namespace Games.Tests
         [Fact]
         public void TheSettingSetsHowFastTheSoupBoils()
         {
-            string root = Path.Combine(Path.GetTempPath(), "samgyetang-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "Samgyetang"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "Samgyetang", "setting.txt"), "cooking_duration=4\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/Samgyetang/setting.txt", "cooking_duration=4\n"))
             {
                 var g = Prepared(new Game("Samgyetang")).Do("click Ingredient1", "click Ingredient2", "click Ingredient3", "click Step2NextButton", "wait 2");
                 Assert.Equal(0.75f, g.Get<Slider>("CookingSlider").value, 1);
@@ -70,10 +63,6 @@ namespace Games.Tests
                 Assert.False(g.Active("ChocolatePot"));
                 g.Do("click StopButton");
                 Assert.True(g.Active("Step4"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
 

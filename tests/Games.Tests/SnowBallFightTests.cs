@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -55,12 +53,7 @@ namespace Games.Tests
         [Fact]
         public void TheManualPausesAndTheSettingsSetTheSpeeds()
         {
-            string root = Path.Combine(Path.GetTempPath(), "snowball-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "SnowballFight"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "SnowballFight", "setting.txt"), "snowball_speed | 600\ncharacter_speed | 800\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/SnowballFight/setting.txt", "snowball_speed | 600\ncharacter_speed | 800\n"))
             {
                 var g = new Game("SnowBallFight").Do("click StartButton", "wait 4.5", "click PlayManualButton");
                 Assert.True(g.Active("Manual"));
@@ -74,10 +67,6 @@ namespace Games.Tests
                 Assert.InRange((((RectTransform)Snowballs(g)[0].transform).anchoredPosition - ball).magnitude, 60, 75);
                 g.Do("hold LeftArrow", "wait 0.25", "release LeftArrow");
                 Assert.InRange(g.Pos("Character").x, -215, -195);
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
 

@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -72,13 +70,8 @@ namespace Games.Tests
         [Fact]
         public void TheSettingsManualAndHome()
         {
-            string root = Path.Combine(Path.GetTempPath(), "songpyeon-eating-settings");
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "SongpyeonEating"));
-            File.WriteAllText(Path.Combine(root, "Resources", "SongpyeonEating", "setting.txt"),
-                "spawn_interval=0.5\nfall_speed=100\nmax_play_time=10\ncharacter_speed=400\ncharacter_size=2\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("Resources/SongpyeonEating/setting.txt",
+                "spawn_interval=0.5\nfall_speed=100\nmax_play_time=10\ncharacter_speed=400\ncharacter_size=2\n"))
             {
                 var g = new Game("SongpyeonEating").Do("click ManualButton");
                 Assert.True(g.Active("Manual"));
@@ -96,10 +89,6 @@ namespace Games.Tests
                 Assert.True(g.Active("Result"));
                 g.Do("click HomeButton");
                 Assert.True(g.Active("Intro"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

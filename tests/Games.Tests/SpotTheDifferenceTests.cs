@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -63,12 +61,7 @@ namespace Games.Tests
         [Fact]
         public void TheSettingsSetTheTimeThatEndsTheGameAndRestartStartsAfresh()
         {
-            string root = Path.Combine(Path.GetTempPath(), "spot-settings");
-            Directory.CreateDirectory(Path.Combine(root, "Resources", "SpotTheDifference"));
-            File.WriteAllText(Path.Combine(root, "Resources", "SpotTheDifference", "setting.txt"), "# short\nstage_duration | 3\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("Resources/SpotTheDifference/setting.txt", "# short\nstage_duration | 3\n"))
             {
                 var g = new Game("SpotTheDifference").Do("click ManualButton");
                 Assert.True(g.Active("Manual"));
@@ -85,10 +78,6 @@ namespace Games.Tests
                 g.Do("click StartButton");
                 Assert.Equal(3, Energy(g));
                 Assert.Equal("0/5", g.Text("ScoreText"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }

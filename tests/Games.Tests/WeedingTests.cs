@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Games.Tests
@@ -83,13 +81,8 @@ namespace Games.Tests
         [Fact]
         public void TheSettingsSetSpeedCountsAndIntervalsAndTheResultAddsTheStageTimes()
         {
-            string root = Path.Combine(Path.GetTempPath(), "weeding-settings");
-            Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "Weeding"));
-            File.WriteAllText(Path.Combine(root, "StreamingAssets", "Weeding", "setting.txt"),
-                "character_speed=1000\nweed_count_1=1\nweed_count_2=2\nweed_count_3=1\nspawn_weed_1=0.5~0.6\nspawn_weed_2=0.5~0.6\nspawn_weed_3=0.5~0.6\n");
-            string saved = Engine.dataRoot;
-            Engine.dataRoot = root;
-            try
+            using (Game.Data("StreamingAssets/Weeding/setting.txt",
+                "character_speed=1000\nweed_count_1=1\nweed_count_2=2\nweed_count_3=1\nspawn_weed_1=0.5~0.6\nspawn_weed_2=0.5~0.6\nspawn_weed_3=0.5~0.6\n"))
             {
                 var g = new Game("Weeding").Do("click StartButton", "click PlayManualButton");
                 string time = g.Text("TimeText");
@@ -111,10 +104,6 @@ namespace Games.Tests
                 Assert.Equal($"총 {(int)total / 60:00}분 {(int)total % 60:00}초 만에\n벌초를 성공했어요!", g.Text("TotalTime"));
                 g.Do("click HomeButton");
                 Assert.True(g.Active("Intro"));
-            }
-            finally
-            {
-                Engine.dataRoot = saved;
             }
         }
     }
