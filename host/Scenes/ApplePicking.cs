@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "사과따기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "사과따기", manager, "OnStartButton", "OnManualButton");
 
             GameObject apple = b.Prefab("Apple", 80, 80);
             b.Add<Apple>(apple, ("image", apple.AddComponent<Image>()), ("normalSprites", new[] { b.Sprite("apple_red"), b.Sprite("apple_green") }),
@@ -49,9 +46,7 @@ namespace Host.Scenes
                 ("timeText", b.Text("ResultTime", over, "", 0, 0, 600, 120)));
             b.Button("ResetButton", over, 0, -250, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "사과를 눌러 따요. 썩은 사과는 피해요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "사과를 눌러 따요. 썩은 사과는 피해요", manager, "CloseManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

@@ -53,10 +53,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<BongseonhwaGameManager>(new GameObject("BongseonhwaGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "봉선화 물들이기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "봉선화 물들이기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -99,9 +96,7 @@ namespace Host.Scenes
                 ("finalMessage2", b.Text("FinalMessage2", over, "", 0, 0, 800, 160)));
             b.Button("RestartButton", over, 0, -400, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "꽃과 잎을 골라 빻아 손톱을 물들여요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "꽃과 잎을 골라 빻아 손톱을 물들여요", manager, "HideManual");
 
             b.Add<BongseonhwaGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

@@ -19,10 +19,7 @@ namespace Host.Scenes
             Sprite[] Sprites(string kind) => drinks.Select(d => b.Sprite($"{kind}_{d}")).ToArray();
             Sprite[] bottles = Sprites("bottle");
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "명절 술 빚기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "명절 술 빚기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -70,9 +67,7 @@ namespace Host.Scenes
                 ("completedbottleIconTransform", icons.transform), ("completedBottleSprites", bottles));
             b.Button("ResetButton", resultObject, 0, -300, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "맨 위 재료를 다른 병으로 옮기거나 두 재료를 눌러 바꿔 같은 재료 다섯 개를 모아요", 0, 0, 1600);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "맨 위 재료를 다른 병으로 옮기거나 두 재료를 눌러 바꿔 같은 재료 다섯 개를 모아요", manager, "HideManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("stageResultPanel", stagePanel),
                 ("gamePlay", gamePlay), ("resultManager", result));

@@ -37,10 +37,7 @@ namespace Host.Scenes
             var manager = b.Add<DressupGameManager>(new GameObject("DressupGameManager"));
             string[] seasons = { "Spring", "Summer", "Autumn", "Winter" };
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "한복 입히기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "한복 입히기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<DressupGamePlay>(play);

@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "개구리알먹기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "개구리알먹기", manager, "OnStartButton", "OnManualButton");
 
             // A falling item: one picture per kind, in the order of FrogEggType.
             GameObject item = b.Prefab("Item", 80, 80);
@@ -60,9 +57,7 @@ namespace Host.Scenes
             b.Button("ShareButton", over, 0, -400, result, "OnShareButton");
             b.Button("ResetButton", over, 400, -400, manager, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "방향키로 개구리를 움직여 개구리알을 먹어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "OnCloseManualButton");
+            GameObject manual = b.Manual(canvas, "방향키로 개구리를 움직여 개구리알을 먹어요", manager, "OnCloseManualButton");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

@@ -20,10 +20,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, mode == GameMode.SinglePlayer ? "벼 타작" : "벼 타작 2인 대결", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, mode == GameMode.SinglePlayer ? "벼 타작" : "벼 타작 2인 대결", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play, ("gameMode", mode));
@@ -71,9 +68,7 @@ namespace Host.Scenes
             b.Button("RetryButton", over, -200, -250, manager, "OnStartButton");
             b.Button("ResetButton", over, 200, -250, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "← → 를 번갈아 눌러 타작하고, 털어내기 때는 Space를 눌러요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "← → 를 번갈아 눌러 타작하고, 털어내기 때는 Space를 눌러요", manager, "CloseManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

@@ -18,10 +18,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "견우와 직녀", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "견우와 직녀", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             b.Add<AudioSource>(play);
@@ -70,9 +67,7 @@ namespace Host.Scenes
             b.Button("ResetButton", resultObject, 150, -350, result, "OnResetButton");
             b.Button("RetryButton", resultObject, 450, -350, gamePlay, "OnRestartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "화면에 나온 화살표와 스페이스 키를 차례로 눌러 오작교를 건너요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "화면에 나온 화살표와 스페이스 키를 차례로 눌러 오작교를 건너요", manager, "CloseManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

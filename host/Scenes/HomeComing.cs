@@ -17,10 +17,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "귀성길", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "귀성길", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             GameObject road = b.Ui("Road", play);
@@ -64,9 +61,7 @@ namespace Host.Scenes
             b.Button("ShareButton", over, 0, -400, result, "OnShareButton");
             b.Button("ResetButton", over, 400, -400, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "방향키로 균형을 잡으며 1000m를 걸어 고향에 가요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manual, "SetActive", false);
+            GameObject manual = b.Manual(canvas, "방향키로 균형을 잡으며 1000m를 걸어 고향에 가요");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

@@ -18,10 +18,7 @@ namespace Host.Scenes
             string[] flowers = System.Enum.GetNames(typeof(HwajeonFlowerType));
             Sprite[] icons = flowers.Select(f => b.Sprite("flower_" + f.ToLower())).ToArray();
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "화전 부치기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "화전 부치기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -99,9 +96,7 @@ namespace Host.Scenes
                 ("finalScoreText", b.Text("FinalScore", over, "", 0, 420, 300)), ("finalMessageText", b.Text("FinalMessage", over, "", 0, -250, 800, 180)));
             b.Button("RestartButton", over, 0, -430, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "꽃을 따서 반죽에 올려 화전을 부쳐요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "꽃을 따서 반죽에 올려 화전을 부쳐요", manager, "HideManual");
 
             b.Add<HwajeonGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

@@ -21,10 +21,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<JangbogiGameManager>(new GameObject("JangbogiGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "장보기 심부름", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "장보기 심부름", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<JangbogiGamePlay>(play);
@@ -90,9 +87,7 @@ namespace Host.Scenes
             for (int i = 0; i < buttons.Length; i++)
                 b.Button(buttons[i].Split(':')[0], over, -600 + 300 * i, -450, result, buttons[i].Split(':')[1]);
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "심부름 목록을 보고 가게를 돌며 재료를 장바구니에 담아요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "심부름 목록을 보고 가게를 돌며 재료를 장바구니에 담아요", manager, "HideManual");
 
             JangbogiMissionConfig Mission(string message, params string[] ids) => new JangbogiMissionConfig { missionMessage = message, requiredIngredientIds = ids };
             b.Add<JangbogiGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("resultManager", result),

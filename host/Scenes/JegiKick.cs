@@ -12,10 +12,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "제기차기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "제기차기", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             TextMeshProUGUI score = b.Text("ScoreText", play, "0", 0, 480);
@@ -49,9 +46,7 @@ namespace Host.Scenes
             b.Button("HomeButton", resultObject, -200, -300, manager, "OnResetButton");
             b.Button("RetryButton", resultObject, 200, -300, manager, "OnStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "←/→ 로 움직이고 Space 로 제기를 차요", 0, 0, 1200);
-            b.Button("ManualCloseButton", manual, 0, -300, manual, "SetActive", false);
+            GameObject manual = b.Manual(canvas, "←/→ 로 움직이고 Space 로 제기를 차요");
 
             b.Add<GameManager>(manager.gameObject,
                 ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));

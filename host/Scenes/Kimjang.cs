@@ -17,10 +17,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<KimjangGameManager>(new GameObject("KimjangGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "김장 담그기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "김장 담그기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -89,9 +86,7 @@ namespace Host.Scenes
             var gameOver = b.Add<GameOver>(over, ("finalMessageText", b.Text("FinalMessage", over, "", 0, 100, 800, 160)));
             b.Button("RestartButton", over, 0, -300, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "배추를 자르고 소금에 절여 양념을 버무려요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "배추를 자르고 소금에 절여 양념을 버무려요", manager, "HideManual");
 
             b.Add<KimjangGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

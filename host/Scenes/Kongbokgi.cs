@@ -23,10 +23,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<KongbokgiGameManager>(new GameObject("KongbokgiGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "콩 볶기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "콩 볶기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);

@@ -16,10 +16,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<LetterWritingGameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "마음을 담은 편지 쓰기", 0, 200, 800);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "마음을 담은 편지 쓰기", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<LetterWritingGamePlayMultiBody>(play);
@@ -71,9 +68,7 @@ namespace Host.Scenes
             var result = b.Add<LetterWritingResultManager>(resultObject, ("shareHandler", handler), ("letterImage", letter));
             b.Button("ResetButton", resultObject, 300, -450, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "편지지를 고르고 받는 사람, 내용, 보낸이를 써요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "편지지를 고르고 받는 사람, 내용, 보낸이를 써요", manager, "CloseManual");
 
             b.Add<LetterWritingGameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay),
                 ("resultPanel", result), ("manualPanel", manual));

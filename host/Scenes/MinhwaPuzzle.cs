@@ -105,9 +105,7 @@ namespace Host.Scenes
                 ("resultBottomPanelType_FinalSuccess", bottomFinal), ("resultBottomPanelType_Failure", bottomFailure),
                 ("resultImage", resultImage), ("completedPicturePanel", picture), ("completedScorePanel", score));
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "조각을 끌어 알맞은 칸에 놓아 그림을 완성해요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "조각을 끌어 알맞은 칸에 놓아 그림을 완성해요", manager, "CloseManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("stageSelectPanel", panel), ("playPanel", gamePlay),
                 ("resultPanel", result), ("manualPanel", manual));

@@ -17,10 +17,7 @@ namespace Host.Scenes
             string[] keys = { "left", "right", "up", "down", "space1", "space2" };
             Sprite[] Icons(string kind) => keys.Select(k => b.Sprite($"{kind}_{k}")).ToArray();
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "모내기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "모내기", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -69,9 +66,7 @@ namespace Host.Scenes
                 ("missionFailedSign", b.Image("MissionFailed", resultObject, 0, 400, 400, 100).gameObject));
             b.Button("ResetButton", resultObject, 0, -300, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "나오는 순서대로 방향키와 스페이스를 눌러 모를 심어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "나오는 순서대로 방향키와 스페이스를 눌러 모를 심어요", manager, "CloseManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result),
                 ("stageResultPanel", stageResult), ("manualPanel", manual));

@@ -26,10 +26,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<NaengmyeonGameManager>(new GameObject("NaengmyeonGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "냉면 만들기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "냉면 만들기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -94,9 +91,7 @@ namespace Host.Scenes
             var gameOver = over.GetComponent<GameOver>();
             b.Button("RestartButton", over, 0, -430, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "육수를 끓이고 면을 삶아 고명을 올려요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "육수를 끓이고 면을 삶아 고명을 올려요", manager, "HideManual");
 
             b.Add<NaengmyeonGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

@@ -25,10 +25,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "널뛰기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "널뛰기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             GameObject seesaw = b.Image("Neol", play, 0, -300, 1000, 100).gameObject;
@@ -54,9 +51,7 @@ namespace Host.Scenes
                 ("successCountText", b.Text("ResultCount", over, "", 0, 0, 700, 120)));
             b.Button("RestartButton", over, 0, -300, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "Space를 눌러 힘을 모으고, 상대가 내려앉을 때 떼어 뛰어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "Space를 눌러 힘을 모으고, 상대가 내려앉을 때 떼어 뛰어요", manager, "HideManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

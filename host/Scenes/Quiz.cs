@@ -15,10 +15,7 @@ namespace Host.Scenes
             Image background = b.Image("Background", canvas);
             var manager = b.Add<QuizManager>(new GameObject("QuizManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "명절 낱말 퀴즈", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "명절 낱말 퀴즈", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("QuizPlay", canvas);
             var quizPlay = b.Add<QuizPlay>(play);
@@ -55,9 +52,7 @@ namespace Host.Scenes
                 ("scoreText", b.Text("ScoreText", resultObject, "", 0, 200)), ("correctCountText", b.Text("CorrectCountText", resultObject, "", 0, 50)));
             b.Button("CloseButton", resultObject, 0, -300, result, "OnCloseButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "알맞은 답을 고르고, 모르면 힌트를 눌러 보세요", 0, 0, 1200);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "알맞은 답을 고르고, 모르면 힌트를 눌러 보세요", manager, "HideManual");
 
             b.Add<QuizManager>(manager.gameObject,
                 ("bgSprites", new[] { b.Sprite("bg_seollal"), b.Sprite("bg_chuseok"), b.Sprite("bg_dano") }), ("bgImage", background),

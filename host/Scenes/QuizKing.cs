@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<QuizKingGameManager>(new GameObject("QuizKingGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "퀴즈왕 선발대회", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "퀴즈왕 선발대회", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var number = b.Text("QuestionNo", play, "", -800, 450, 100);
@@ -39,9 +36,7 @@ namespace Host.Scenes
                 ("playerCharacter", Ranked(b, over, "PlayerRank", 500)));
             b.Button("RestartButton", over, 0, -400, gameOver, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "제한 시간 안에 답을 골라 두 동물보다 많이 맞혀 보세요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "제한 시간 안에 답을 골라 두 동물보다 많이 맞혀 보세요", manager, "HideManual");
 
             b.Add<QuizKingGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("playPanel", play),
                 ("gameOver", gameOver), ("charactersController", controller), ("questionNo", number), ("questionText", question),

@@ -17,10 +17,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<RedBeanGameManager>(new GameObject("RedBeanGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "팥죽 만들기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "팥죽 만들기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -56,9 +53,7 @@ namespace Host.Scenes
             b.Text("FinalMessage", over, "맛있는 팥죽이 완성됐어요!", 0, -250, 800);
             b.Button("RestartButton", over, 0, -400, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "새알심을 골라 넣고 팥죽을 저어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "새알심을 골라 넣고 팥죽을 저어요", manager, "HideManual");
 
             b.Add<RedBeanGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver),
                 ("audioSource", manager.gameObject.AddComponent<AudioSource>()), ("buttonSound", new AudioClip("button")));

@@ -30,10 +30,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<SamgyetangGameManager>(new GameObject("SamgyetangGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "삼계탕 만들기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "삼계탕 만들기", manager, "OnStartButton", "ShowManual");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<GamePlay>(play);
@@ -93,9 +90,7 @@ namespace Host.Scenes
             var gameOver = b.Add<GameOver>(over, ("finalObjects", finals), ("decorationObject", (RectTransform)Decorations(b, "BowlIngredients", over).transform));
             b.Button("RestartButton", over, 0, -430, manager, "OnReStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "닭을 손질하고 재료를 넣어 삼계탕을 끓여요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "닭을 손질하고 재료를 넣어 삼계탕을 끓여요", manager, "HideManual");
 
             b.Add<SamgyetangGameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver),
                 ("audioSource", manager.gameObject.AddComponent<AudioSource>()), ("buttonSound", new AudioClip("button")));

@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "눈싸움", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "눈싸움", manager, "OnStartButton", "OnManualButton");
 
             // The snowball: a picture with its sprites; the game gives it a trigger collider of its size.
             GameObject snowball = b.Prefab("Snowball", 60, 60);
@@ -52,9 +49,7 @@ namespace Host.Scenes
                 ("timeTextDetail", b.Text("ResultDetail", over, "", 0, 0, 600, 120)));
             b.Button("ResetButton", over, 0, -300, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "방향키로 움직여 날아오는 눈뭉치를 피해요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "OnCloseManualButton");
+            GameObject manual = b.Manual(canvas, "방향키로 움직여 날아오는 눈뭉치를 피해요", manager, "OnCloseManualButton");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

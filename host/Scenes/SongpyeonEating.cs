@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "송편 먹기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "송편 먹기", manager, "OnStartButton", "OnManualButton");
 
             // A songpyeon with its mould spots (shown on bad ones) under one parent.
             GameObject songpyeon = b.Prefab("Songpyeon", 100, 80);
@@ -56,9 +53,7 @@ namespace Host.Scenes
             b.Button("RetryButton", over, -200, -300, manager, "OnStartButton");
             b.Button("HomeButton", over, 200, -300, manager, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "방향키로 움직여 송편을 받아먹어요. 곰팡이 핀 송편은 피해요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manual, "SetActive", false);
+            GameObject manual = b.Manual(canvas, "방향키로 움직여 송편을 받아먹어요. 곰팡이 핀 송편은 피해요");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

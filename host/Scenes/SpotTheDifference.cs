@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "다른 그림 찾기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "ShowManual");
+            GameObject intro = b.Intro(canvas, "다른 그림 찾기", manager, "OnStartButton", "ShowManual");
 
             // The picture: the original on the left, the changed copy with its hot spots on the right.
             GameObject picture = b.Prefab("Picture_Hanok", 1800, 800);
@@ -61,9 +58,7 @@ namespace Host.Scenes
             b.Button("RestartButton", over, -200, -300, manager, "OnReStartButton");
             b.Button("AgainButton", over, 200, -300, manager, "OnStartButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "두 그림에서 다른 곳을 찾아 눌러요. 틀리면 에너지가 줄어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "HideManual");
+            GameObject manual = b.Manual(canvas, "두 그림에서 다른 곳을 찾아 눌러요. 틀리면 에너지가 줄어요", manager, "HideManual");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("manualPanel", manual), ("gamePlay", gamePlay), ("gameOver", gameOver));
         }

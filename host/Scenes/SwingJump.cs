@@ -17,10 +17,7 @@ namespace Host.Scenes
             b.Add<Camera>(camera);
             b.Add<UICamera>(camera);
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "그네 타고 신발 날리기", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "그네 타고 신발 날리기", manager, "OnStartButton", "OnManualButton");
 
             // The swing hangs from its top; the seat at its bottom is where the shoe leaves from.
             GameObject characterCanvas = b.Canvas("CharacterCanvas");

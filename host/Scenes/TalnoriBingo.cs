@@ -15,10 +15,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<BingoGameManager>(new GameObject("BingoGameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "탈놀이 빙고", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "탈놀이 빙고", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             var gamePlay = b.Add<BingoGamePlay>(play);
@@ -63,9 +60,7 @@ namespace Host.Scenes
             var result = b.Add<BingoResultManager>(resultObject, ("bingoLineCountText", b.Text("ResultText", resultObject, "", 0, 100)));
             b.Button("ResetButton", resultObject, 0, -200, result, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "탈 카드를 빙고판에 끌어다 놓아 같은 탈 다섯 개로 줄을 만들어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manager, "CloseManual");
+            GameObject manual = b.Manual(canvas, "탈 카드를 빙고판에 끌어다 놓아 같은 탈 다섯 개로 줄을 만들어요", manager, "CloseManual");
 
             b.Add<BingoGameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

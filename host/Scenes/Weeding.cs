@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "벌초", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "벌초", manager, "OnStartButton", "OnManualButton");
 
             // The weed: its grow sprites, then the cut one last.
             GameObject weed = b.Prefab("Weed", 100, 100);
@@ -66,9 +63,7 @@ namespace Host.Scenes
             var result = b.Add<ResultManager>(over, ("totalTimeText", b.Text("TotalTime", over, "", 0, 100, 800, 160)));
             b.Button("HomeButton", over, 0, -300, result, "OnHomeButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "방향키로 움직여 Space로 잡초를 베어요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manual, "SetActive", false);
+            GameObject manual = b.Manual(canvas, "방향키로 움직여 Space로 잡초를 베어요");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }

@@ -14,10 +14,7 @@ namespace Host.Scenes
             GameObject canvas = b.Canvas();
             var manager = b.Add<GameManager>(new GameObject("GameManager"));
 
-            GameObject intro = b.Ui("Intro", canvas);
-            b.Text("Title", intro, "윷점", 0, 200);
-            b.Button("StartButton", intro, 0, -100, manager, "OnStartButton");
-            b.Button("ManualButton", intro, 0, -250, manager, "OnManualButton");
+            GameObject intro = b.Intro(canvas, "윷점", manager, "OnStartButton", "OnManualButton");
 
             GameObject play = b.Ui("Play", canvas);
             GameObject thrower = b.Image("Thrower", play, 0, 0, 600, 600).gameObject;
@@ -43,9 +40,7 @@ namespace Host.Scenes
                 ("descriptionText", description));
             b.Button("HomeButton", over, 0, -430, manager, "OnResetButton");
 
-            GameObject manual = b.Ui("Manual", canvas);
-            b.Text("ManualText", manual, "윷을 세 번 던져 올해의 운세를 알아봐요", 0, 0, 1400);
-            b.Button("ManualCloseButton", manual, 0, -300, manual, "SetActive", false);
+            GameObject manual = b.Manual(canvas, "윷을 세 번 던져 올해의 운세를 알아봐요");
 
             b.Add<GameManager>(manager.gameObject, ("introPanel", intro), ("playPanel", gamePlay), ("resultPanel", result), ("manualPanel", manual));
         }
