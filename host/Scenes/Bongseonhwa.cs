@@ -86,9 +86,7 @@ namespace Host.Scenes
             var step5 = b.Add<GameStep_5>(s5, ("bowl", b.Add<BongseonhwaStep5BowlDragSource>(onion, ("dragPreviewCursor", (RectTransform)s5.transform.Find("OnionSkinCursor")))),
                 ("nailSlots", nails5));
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step4", step4), ("step5", step5), ("alertPanel", alert), ("alertText", alertText));
 
             GameObject over = b.Ui("Result", canvas);

@@ -83,9 +83,7 @@ namespace Host.Scenes
                 ("cookingProgressSlider", b.Ui("CookingSlider", s5, 0, 400, 800, 30).AddComponent<Slider>()));
             b.Button("StopButton", s5, 700, -400, step5, "OnClickStopCooking");
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step3", step3), ("step4", step4), ("step5", step5),
                 ("alertPanel", alert), ("alertText", alertText));
 

@@ -76,9 +76,7 @@ namespace Host.Scenes
             }).ToList();
             var step5 = b.Add<GameStep_5>(s5, ("seasoningTubImage", tub), ("seasoningDropZoneRect", (RectTransform)zone.transform), ("seasoningDropSlotParents", slots));
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step3", step3), ("step4", step4), ("step5", step5),
                 ("alertPanel", alert), ("alertText", alertText));
 

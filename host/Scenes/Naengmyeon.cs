@@ -67,9 +67,7 @@ namespace Host.Scenes
             b.Button("FinishButton", s4, 800, -450, step4, "OnClickFinish");
             b.Button("Step4ClearButton", s4, 500, -450, step4, "OnClickClearSelectedDecoration");
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step3", step3), ("step3_2", step3_2), ("step4", step4),
                 ("alertPanel", alert), ("alertText", alertText));
 

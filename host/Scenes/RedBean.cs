@@ -43,9 +43,7 @@ namespace Host.Scenes
                 ("cookingPotAnimator", b.Animator(pot, ("Idle", 1f), ("shake", 0.3f))), ("shakeScoreBoard", board.transform));
             b.Button("ShakeButton", s4, 0, -400, step4, "OnClickShake");
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step3", step3), ("step4", step4), ("alertPanel", alert), ("alertText", alertText));
 
             GameObject over = b.Ui("Result", canvas);

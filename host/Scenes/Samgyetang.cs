@@ -70,9 +70,7 @@ namespace Host.Scenes
             var step4 = b.Add<GameStep_4>(s4, ("selectedSaealsimParent", bowls.transform));
             b.Button("Step4NextButton", s4, 800, -450, step4, "OnClickNextStep");
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step3", step3), ("step4", step4), ("alertPanel", alert), ("alertText", alertText));
 
             // The result: one finished bowl per bowl design, its first child the chocolate soup.

@@ -85,9 +85,7 @@ namespace Host.Scenes
                 ("fireAnimator", b.Animator(fire, ("Burn", 1f))), ("songpyeonPotAnimator", b.Animator(steamer.gameObject, ("Steam", 1f))), ("songpyeonPot", steamer));
             b.Button("StopButton", s4, 700, -400, step4, "OnClickStopCooking");
 
-            GameObject alert = b.Image("AlertPanel", play, 0, 200, 900, 250, false).gameObject;
-            var alertText = b.Text("AlertText", alert, "", 0, 40, 800, 80);
-            b.Button("AlertCloseButton", alert, 0, -60, alert, "SetActive", false);
+            var (alert, alertText) = b.Alert(play);
             b.Add<GamePlay>(play, ("step1", step1), ("step2", step2), ("step3", step3), ("step4", step4), ("alertPanel", alert), ("alertText", alertText));
 
             GameObject over = b.Ui("Result", canvas);
