@@ -60,7 +60,7 @@ namespace Host.Scenes
                 Choice(b, SubDough[i], sub, -300 + 300 * i, 0, "mainImage", SubDough[i]).transform.Find("mainImage").GetComponent<RawImage>().texture = new Texture2D(SubDough[i], 100, 100);
             }
             GameObject bowl = b.Ui("DoughBowl", s2, 0, -250, 600, 200);
-            foreach (string part in new[] { "main", "sub" }) b.Ui("Picture", b.Ui(part, bowl, part == "main" ? -150 : 150, 0, 200, 200), 0, 0, 150, 150).AddComponent<RawImage>();
+            foreach (string part in new[] { "main", "sub" }) b.Ui(part, bowl, part == "main" ? -150 : 150, 0, 200, 200).AddComponent<RawImage>();
             var step2 = b.Add<GameStep_2>(s2, ("mainIngredientButtonParent", main.transform), ("subIngredientButtonParent", sub.transform),
                 ("selectedIngredientParent", bowl.transform));
             b.Button("Step2NextButton", s2, 800, -450, step2, "OnClickNextStep");

@@ -36,13 +36,24 @@ namespace Games.Tests
         {
             var g = Filled(new Game("SongpyeonMaking"), 1, 2, 3).Do("click 밀가루", "click 멥쌀가루", "click Step2NextButton");
             Assert.Equal("재료를 2개 선택해 주세요.", g.Text("AlertText"));
-            Assert.Equal("밀가루", g.Get<RawImage>("main/Picture").texture.name);
+            Assert.Equal("밀가루", g.Get<RawImage>("DoughBowl/main").texture.name);
             g.Do("click AlertCloseButton", "click 우유");
             Assert.True(g.Active("DoughBowl/sub"));
-            g.Do("click Step2ClearButton");
-            Assert.False(g.Active("DoughBowl/main"));
-            g.Do("click 멥쌀가루", "click 물", "click Step2NextButton");
+            g.Do("click Step2NextButton");
             Assert.True(g.Active("Step3"));
+        }
+
+        [Fact]
+        public void ClearEmptiesTheBowlAndTheMarks()
+        {
+            var g = Filled(new Game("SongpyeonMaking"), 1, 2, 3).Do("click 우유", "click Step2ClearButton");
+            Assert.Empty(g.Player.Errors);
+            Assert.False(g.Active("DoughBowl/sub"));
+            Assert.Null(g.Get<RawImage>("DoughBowl/sub").texture);
+            Assert.False(g.Active("우유/Selected"));
+            g.Do("click 식초");
+            Assert.Equal("식초", g.Get<RawImage>("DoughBowl/sub").texture.name);
+            Assert.True(g.Active("식초/Selected"));
         }
 
         [Fact]

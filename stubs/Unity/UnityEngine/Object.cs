@@ -196,13 +196,14 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            Collect(transform, includeInactive, list);
+            Collect(transform, includeInactive, list, true);
             return list.ToArray();
         }
 
-        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        // As in Unity, the object itself is always searched; includeInactive decides only which children are.
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list, bool self = false)
         {
-            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+            if (!self && !includeInactive && !t.gameObject.activeInHierarchy) return;
             list.AddRange(t.gameObject.components.OfType<T>());
             foreach (Transform child in t.children.ToArray()) Collect(child, includeInactive, list);
         }

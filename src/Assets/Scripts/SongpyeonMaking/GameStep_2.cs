@@ -81,8 +81,8 @@ namespace SongpyeonMaking
 			}
 
 			Transform parent = selectedIngredientParent.Find("main");
-			parent.GetComponentInChildren<RawImage>(true).texture = ingredientButton.transform.Find("mainImage").GetComponent<RawImage>().texture;
-			parent.GetComponentInChildren<RawImage>(true).SetNativeSize();
+			parent.GetComponentInChildren<RawImage>().texture = ingredientButton.transform.Find("mainImage").GetComponent<RawImage>().texture;
+			parent.GetComponentInChildren<RawImage>().SetNativeSize();
 			parent.gameObject.SetActive(true);
 			mainIngredient = text;
 
@@ -115,8 +115,8 @@ namespace SongpyeonMaking
 			}
 
 			Transform parent = selectedIngredientParent.Find("sub");
-			parent.GetComponentInChildren<RawImage>(true).texture = ingredientButton.transform.Find("mainImage").GetComponent<RawImage>().texture;
-			parent.GetComponentInChildren<RawImage>(true).SetNativeSize();
+			parent.GetComponentInChildren<RawImage>().texture = ingredientButton.transform.Find("mainImage").GetComponent<RawImage>().texture;
+			parent.GetComponentInChildren<RawImage>().SetNativeSize();
 			parent.gameObject.SetActive(true);
 			subIngredient = text;
 		}
