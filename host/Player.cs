@@ -44,8 +44,8 @@ namespace Host
         public bool Execute(string line)
         {
             // Words split on spaces; a name with spaces goes in double quotes.
-            string[] parts = System.Text.RegularExpressions.Regex.Matches(line.Trim(), "\"([^\"]*)\"|\\S+")
-                .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+            var tokens = System.Text.RegularExpressions.Regex.Matches(line.Trim(), "\"([^\"]*)\"|\\S+");
+            string[] parts = tokens.Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
             try
             {
@@ -61,10 +61,14 @@ namespace Host
                     case "hold": Input.Hold(Key(parts[1])); break;
                     case "release": Input.Release(Key(parts[1])); break;
                     case "joy":
-                        foreach (UltimateJoystick j in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<UltimateJoystick>()))
+                        // joy [<object>] <x> <y>: the named joystick, or every active one.
+                        var sticks = (parts.Length > 3 ? new[] { Find(parts[1]) } : Engine.SceneObjects())
+                            .Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<UltimateJoystick>()).ToList();
+                        if (parts.Length > 3 && sticks.Count == 0) throw new PlayerException($"{parts[1]} is not an active joystick.");
+                        foreach (UltimateJoystick j in sticks)
                         {
-                            j.horizontal = Mathf.Clamp(Float(parts[1]), -1f, 1f);
-                            j.vertical = Mathf.Clamp(Float(parts[2]), -1f, 1f);
+                            j.horizontal = Mathf.Clamp(Float(parts[^2]), -1f, 1f);
+                            j.vertical = Mathf.Clamp(Float(parts[^1]), -1f, 1f);
                         }
                         break;
                     case "click": Click(Find(parts[1])); break;
@@ -73,7 +77,7 @@ namespace Host
                     case "drag":
                         Drag(Find(parts[1]), parts.Length > 3 ? new Vector2(Float(parts[2]), Float(parts[3])) : Center(Find(parts[2])));
                         return true;
-                    case "type": Type(Find(parts[1]), line.Trim().Substring(line.Trim().IndexOf(parts[1]) + parts[1].Length + 1)); return true;
+                    case "type": Type(Find(parts[1]), line.Trim().Substring(tokens[1].Index + tokens[1].Length + 1)); return true;
                     default: output($"Unknown command: {parts[0]}"); return true;
                 }
                 Engine.Step();

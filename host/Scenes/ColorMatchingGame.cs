@@ -48,8 +48,8 @@ namespace Host.Scenes
                 ("stageGoalMessage_2", b.Text("GoalMessage2", play, "", -100, 420, 900)),
                 ("stageGoalMessage_Image", b.Image("GoalImage", play, -650, 450, 80, 80)),
                 ("ruleHintText", b.Text("RuleHintText", play, "", 0, 360, 900, 60, false)));
-            b.Button("RestartButton", play, 850, 350, gamePlay, "OnRestartButton");
-            b.Button("PlayManualButton", play, 850, 230, gamePlay, "OnShowManual");
+            b.Button("RestartButton", play, -780, -485, gamePlay, "OnRestartButton");
+            b.Button("PlayManualButton", play, 780, -485, gamePlay, "OnShowManual");
 
             GameObject view = b.Image("StageResultView", canvas, 0, 0, 900, 600, false).gameObject;
             GameObject next = b.Button("NextButton", view, 0, -220, null, null).gameObject;

@@ -33,6 +33,7 @@ namespace Host.Scenes
             frog.AddComponent<BoxCollider2D>().size = new Vector2(150, 150);
             frog.AddComponent<Rigidbody2D>().isKinematic = true;
             Slider life = b.Ui("LifeSlider", play, 0, 480, 800, 40).AddComponent<Slider>();
+            life.maxValue = 100;
             b.Text("LifeText", life.gameObject, "", 0, 0, 100);
             UltimateJoystick joystick = b.Joystick("Joystick", play, -750, -400, 200);
             var gamePlay = b.Add<GamePlay>(play, ("timeText", b.Text("TimeText", play, "", -600, 480, 400)),

@@ -60,7 +60,7 @@ namespace Host.Scenes
             b.Button("PlayManualButton", play, 850, 380, gamePlay, "OnShowManual");
             b.Button("RestartButton", play, 600, -480, gamePlay, "OnRestartButton");
             b.Button("ExitButton", play, 850, -480, gamePlay, "OnExitButton");
-            b.Button("TestEndButton", play, 850, -360, gamePlay, "OnTestEndGameButton");
+            b.Button("TestEndButton", play, -800, 490, gamePlay, "OnTestEndGameButton");
 
             GameObject over = b.Image("Result", canvas, 0, 0, 1000, 700).gameObject;
             var result = b.Add<ResultManager>(over, ("winnerText", b.Text("ResultWinner", over, "", 0, 250, 600)),

@@ -7,7 +7,7 @@ namespace Games.Tests
         [Fact]
         public void OnePlayerThreshesByPhaseUntilTheTimeLimit()
         {
-            var g = new Game("GrainHarvest").Do("click StartButton", "key LeftArrow", "key LeftArrow", "key RightArrow", "key Space", "key LeftArrow");
+            var g = new Game("GrainHarvest", "WebGLPlayer").Do("click StartButton", "key LeftArrow", "key LeftArrow", "key RightArrow", "key Space", "key LeftArrow");
             Assert.Equal("3", g.Text("GrainCount"));
             Assert.Contains("UpDown", g.Get<UnityEngine.Animator>("Hand").triggers);
             Assert.DoesNotContain("UpDown", g.Get<UnityEngine.Animator>("Sack").triggers);
@@ -16,7 +16,7 @@ namespace Games.Tests
             g.Do("wait 10");
             Assert.True(g.Active("SpaceIcon") && !g.Active("LeftRightIcon"));
             g.Do("key Space", "key Space", "key RightArrow", "click SpaceButton");
-            Assert.Equal("5", g.Text("GrainCount"));
+            Assert.Equal("6", g.Text("GrainCount"));
             Assert.StartsWith("털어내기 4.", g.Text("Cooltime"));
             g.Do("wait 5");
             Assert.True(g.Active("LeftRightIcon"));
@@ -24,7 +24,7 @@ namespace Games.Tests
             Assert.Equal("남은 시간 01:45", g.Text("RemainingTime"));
             g.Do("wait 105");
             Assert.True(g.Active("Result"));
-            Assert.Equal("5개", g.Text("ResultCount"));
+            Assert.Equal("6개", g.Text("ResultCount"));
             Assert.Equal("02:00 동안\n타작했어요!", g.Text("ResultTime"));
         }
 

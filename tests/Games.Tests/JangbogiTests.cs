@@ -61,6 +61,15 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AnIngredientOffTheScreenCannotBeBought()
+        {
+            var g = Start().Do("drag radish Basket");
+            Assert.Contains("Nothing under the pointer at radish.", g.Log);
+            Assert.False(g.Get<JangbogiPlacedIngredient>("Slot1").IsOccupied);
+            Assert.True(g.Obj("radish").activeSelf);
+        }
+
+        [Fact]
         public void TheResultReviewsTheBasketAgainstTheMission()
         {
             var g = Start();

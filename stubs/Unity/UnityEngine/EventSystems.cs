@@ -47,9 +47,10 @@ namespace UnityEngine.EventSystems
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
 
-        // Graphics under the point, in the order they are drawn reversed: the front-most first.
+        // Graphics under the point, in the order they are drawn reversed: the front-most first. A point off the
+        // screen hits nothing.
         internal static IEnumerable<GameObject> Hits(IEnumerable<GameObject> objects, Vector2 point) =>
-            objects.Where(g => g.activeInHierarchy && g.components.OfType<Graphic>().Any(x => x.enabledValue && x.raycastTarget)
+            objects.Where(g => point.x >= 0 && point.y >= 0 && point.x <= Screen.width && point.y <= Screen.height && g.activeInHierarchy && g.components.OfType<Graphic>().Any(x => x.enabledValue && x.raycastTarget)
                                && Reachable(g) && g.transform is RectTransform rt && rt.ContainsScreenPoint(point))
                    .Reverse();
 
