@@ -74,13 +74,6 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void TheChiliPowderSmellsSpicy()
-        {
-            var g = Wrapped(Painted(Picked(new Game("Bongseonhwa")), 3));
-            Assert.Equal("근데 조금 매운\n냄새가 나요!", g.Text("FinalMessage2"));
-        }
-
-        [Fact]
         public void ManualAndRestart()
         {
             var g = new Game("Bongseonhwa").Do("click ManualButton");

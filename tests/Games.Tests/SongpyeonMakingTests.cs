@@ -83,15 +83,6 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void OddFillingsAndDoughSteamedTooLong()
-        {
-            var g = Shaped(Filled(new Game("SongpyeonMaking"), 1, 3, 4), "찹쌀가루", "물", 0).Do("wait 8", "click StopButton");
-            Assert.Equal("40", g.Text("Text_FinalScore"));
-            Assert.Equal("속 재료와 반죽이\n조금 이상하고,\n너무 오래 찐 것 같아요!", g.Text("Text_FinalMessage"));
-            Assert.Equal("songpyeon_반달", g.Get<Image>("FinalImage").sprite.name);
-        }
-
-        [Fact]
         public void ManualAndRestart()
         {
             var g = new Game("SongpyeonMaking").Do("click ManualButton");

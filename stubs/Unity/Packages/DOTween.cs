@@ -1,5 +1,5 @@
-// Stand-in for DOTween (DG.Tweening): DOTween.To tweens a Vector2 over frames of scaled time, with an ease, a
-// target that DOTween.Kill finds.
+// Stand-in for DOTween (DG.Tweening): DOTween.To tweens a Vector2 over frames of scaled time, eased out (OutQuad), with
+// a target that DOTween.Kill finds.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,12 +8,11 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { OutQuad }
 
     public class Tween
     {
         internal object target;
-        internal Ease ease = Ease.OutQuad;
         internal float duration;
         internal float elapsed;
         internal bool killed;
@@ -21,16 +20,8 @@ namespace DG.Tweening
 
         internal void Complete() => apply(1f);
 
-        internal float Eased(float t)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                default: return 1f - (1f - t) * (1f - t);
-            }
-        }
+        // OutQuad, DOTween's default and the one ease the scripts set.
+        internal static float Eased(float t) => 1f - (1f - t) * (1f - t);
     }
 
     public class Tweener : Tween { }
@@ -44,7 +35,7 @@ namespace DG.Tweening
         {
             Vector2 start = getter();
             var tween = new Tweener { duration = duration };
-            tween.apply = t => setter(start + (endValue - start) * tween.Eased(t));
+            tween.apply = t => setter(start + (endValue - start) * Tween.Eased(t));
             if (!hooked)
             {
                 hooked = true;
@@ -93,11 +84,7 @@ namespace DG.Tweening
 
     public static class TweenSettingsExtensions
     {
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween
-        {
-            t.ease = ease;
-            return t;
-        }
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
 
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {

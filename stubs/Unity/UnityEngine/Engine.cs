@@ -472,8 +472,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, Tizen = 23
+        OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, WebGLPlayer = 17, Tizen = 23
     }
 
     public class Application
@@ -481,7 +481,9 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.WindowsPlayer;
         public static string dataPath => StandIn.Engine.dataRoot;
         public static string streamingAssetsPath => System.IO.Path.Combine(StandIn.Engine.dataRoot, "StreamingAssets");
-        public static string absoluteURL => "file://" + StandIn.Engine.dataRoot.TrimEnd('/') + "/index.html";
+        // The page's address in a web player, "" elsewhere.
+        public static string absoluteURL =>
+            platform == RuntimePlatform.WebGLPlayer ? "file://" + StandIn.Engine.dataRoot.TrimEnd('/') + "/index.html" : "";
 
         public static string persistentDataPath
         {

@@ -16,7 +16,6 @@ namespace UnityEngine.StandIn
         {
             byte[] head = new byte[24];
             using (FileStream f = File.OpenRead(file)) f.ReadExactly(head, 0, Math.Min(24, (int)f.Length));
-            if (head[1] != 'P' || head[2] != 'N' || head[3] != 'G') return (100, 100);
             return (BigEndian(head, 16), BigEndian(head, 20));
         }
 

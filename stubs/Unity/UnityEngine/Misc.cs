@@ -68,7 +68,7 @@ namespace UnityEngine
         public int height => heightValue;
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1Crunched = 28, DXT5Crunched = 29 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, DXT1Crunched = 28, DXT5Crunched = 29 }
 
     public sealed class Texture2D : Texture
     {
@@ -119,9 +119,8 @@ namespace UnityEngine
     {
         // What a scene registers under a Resources path (prefabs, sprites) is found before the files.
         internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
-        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".xml", ".bytes", ".html", ".htm", ".yaml", ".md" };
-        static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg" };
-        static readonly string[] audioExtensions = { ".wav", ".mp3", ".ogg" };
+        static readonly string[] textExtensions = { ".txt", ".json" };
+        static readonly string[] imageExtensions = { ".png" };
 
         public static T Load<T>(string path) where T : Object
         {
@@ -138,8 +137,6 @@ namespace UnityEngine
                 var (w, h) = StandIn.Png.Size(imageFile);
                 return new Sprite(Path.GetFileNameWithoutExtension(imageFile), w, h) as T;
             }
-            if (typeof(T) == typeof(AudioClip) && Find(basePath, audioExtensions) is string audioFile)
-                return new AudioClip(Path.GetFileNameWithoutExtension(audioFile)) as T;
             return null;
         }
 

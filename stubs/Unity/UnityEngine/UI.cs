@@ -80,7 +80,7 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0 }
         public Mode mode { get; set; }
     }
 
@@ -148,7 +148,7 @@ namespace UnityEngine.UI
     // through onValidateInput, the line type and characterLimit, and each change fires onValueChanged.
     public class InputField : Selectable
     {
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum LineType { SingleLine, MultiLineNewline }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         public class OnChangeEvent : UnityEvent<string> { }
 
@@ -237,7 +237,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ScaleWithScreenSize }
         internal ScaleMode uiScaleModeValue = ScaleMode.ScaleWithScreenSize;
         public ScaleMode uiScaleMode => uiScaleModeValue;
     }
