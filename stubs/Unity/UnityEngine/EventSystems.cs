@@ -50,7 +50,8 @@ namespace UnityEngine.EventSystems
         // Graphics under the point, in the order they are drawn reversed: the front-most first. A point off the
         // screen hits nothing.
         internal static IEnumerable<GameObject> Hits(IEnumerable<GameObject> objects, Vector2 point) =>
-            objects.Where(g => point.x >= 0 && point.y >= 0 && point.x <= Screen.width && point.y <= Screen.height && g.activeInHierarchy && g.components.OfType<Graphic>().Any(x => x.enabledValue && x.raycastTarget)
+            !new Rect(0, 0, Screen.width, Screen.height).Contains(point) ? Enumerable.Empty<GameObject>() :
+            objects.Where(g => g.activeInHierarchy && g.components.OfType<Graphic>().Any(x => x.enabledValue && x.raycastTarget)
                                && Reachable(g) && g.transform is RectTransform rt && rt.ContainsScreenPoint(point))
                    .Reverse();
 
