@@ -76,7 +76,8 @@ namespace MinhwaPuzzle
             slotFilled = new bool[TotalPieces];
             referenceImage = GetComponent<Image>();
             slotGridRoot = GetComponent<RectTransform>();
-            SlotSize = slotGridRoot.GetChild(0).GetComponent<RectTransform>().sizeDelta;
+            if (slotGridRoot.childCount > 0)
+                SlotSize = slotGridRoot.GetChild(0).GetComponent<RectTransform>().sizeDelta;
             EnsureSlotTransforms();
             Debug.Log("TotalPieces: " + TotalPieces + " slotGridRoot.childCount: " + slotGridRoot.childCount);
             if (isTestMode)
@@ -127,8 +128,10 @@ namespace MinhwaPuzzle
                     {
                         r.gameObject.name = $"Slot_{i}";
                         slotTransforms[i] = r;
-                        r.Find("PuzzleSlot_Image").GetComponent<Image>().enabled = false;
-                        r.Find("PuzzleSlot_Num").GetComponent<TextMeshProUGUI>().enabled = false;
+                        Transform slotImage = r.Find("PuzzleSlot_Image");
+                        if (slotImage != null) slotImage.GetComponent<Image>().enabled = false;
+                        Transform slotNum = r.Find("PuzzleSlot_Num");
+                        if (slotNum != null) slotNum.GetComponent<TextMeshProUGUI>().enabled = false;
                         SetSlotIndexLabel(r, i);
                     }
                 }
@@ -154,6 +157,7 @@ namespace MinhwaPuzzle
 
             float size = slotSize > 0 ? slotSize : Mathf.Min(slotGridRoot.rect.width / Columns, slotGridRoot.rect.height / Rows) - spacing;
             if (size <= 0) size = 80f;
+            SlotSize = new Vector2(size, size);
 
             slotTransforms = new RectTransform[TotalPieces];
 

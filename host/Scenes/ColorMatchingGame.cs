@@ -64,6 +64,7 @@ namespace Host.Scenes
             GameObject icons = b.Ui("BottleIcons", resultObject, 0, 0, 1000, 200);
             for (int i = 0; i < 5; i++) b.Image("Bottle" + (i + 1), icons, -400 + 200 * i, 0, 150, 150);
             var result = b.Add<ResultManager>(resultObject, ("resultMessageText", b.Text("ResultMessage", resultObject, "", 0, 250)),
+                ("timeText", b.Text("ResultTime", resultObject, "", 0, 150, 800, 120)),
                 ("completedbottleIconTransform", icons.transform), ("completedBottleSprites", bottles));
             b.Button("ResetButton", resultObject, 0, -300, result, "OnResetButton");
 

@@ -50,8 +50,9 @@ namespace Host.Scenes
             for (int i = 0; i < 5; i++)
             {
                 GameObject slot = b.Image("Slot" + (i + 1), slots, 0, 260 - 130 * i, 300, 110).gameObject;
-                b.Add<JangbogiPlacedIngredient>(slot, ("itemButton", b.Add<Button>(slot)),
-                    ("emptyVisual", b.Image("Empty", slot, 0, 0, 280, 100).gameObject), ("filledVisual", b.Image("Filled", slot, 0, 0, 280, 100).gameObject));
+                GameObject filled = b.Image("Filled", slot, 0, 0, 280, 100).gameObject;
+                b.Add<JangbogiPlacedIngredient>(slot, ("itemButton", b.Add<Button>(filled)),
+                    ("emptyVisual", b.Image("Empty", slot, 0, 0, 280, 100).gameObject), ("filledVisual", filled));
             }
             var bindings = Shops.SelectMany(ids => ids).Select(id => new JangbogiShoppingBasket.BasketIngredientIconBinding
                 { ingredientId = id, basketIconNormal = b.Sprite("basket_" + id), basketIconLarge = b.Sprite("basket_large_" + id) }).ToArray();

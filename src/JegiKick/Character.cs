@@ -96,7 +96,7 @@ namespace JegiKick
             {
                 if (animator.enabled)
                 {
-                    return animator.GetCurrentAnimatorStateInfo(0).length > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+                    return animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f;
                 }
                 return false;
             }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 namespace JegiKick
 {
@@ -102,22 +103,22 @@ namespace JegiKick
                     }
                     if (arrStr[0].Equals("min_amplitude"))
                     {
-                        Min_Amplitude = float.Parse(arrStr[1]);
+                        Min_Amplitude = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
                     } else if(arrStr[0].Equals("max_amplitude"))
                     {
-                        Max_Amplitude = float.Parse(arrStr[1]);
+                        Max_Amplitude = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
                     }
                     else if (arrStr[0].Equals("move_speed"))
                     {
-                        Move_Speed = float.Parse(arrStr[1]);
+                        Move_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
                     }
                     else if (arrStr[0].Equals("fall_speed"))
                     {
-                        Fall_Speed = float.Parse(arrStr[1]);
+                        Fall_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
                     }
                     else if (arrStr[0].Equals("character_speed"))
                     {
-                        Character_Speed = float.Parse(arrStr[1]);
+                        Character_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
                     }
                 }
                 

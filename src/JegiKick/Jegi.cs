@@ -128,6 +128,10 @@ namespace JegiKick
             float currentY = startPosition.y + currentAmplitude * Mathf.Sin(2 * Mathf.PI * normalizedTime);
 
             rectTransform.anchoredPosition = new Vector2(currentX, currentY);
+            if (normalizedTime >= 1f)
+            {
+                currentState = JegiState.FreeFall;
+            }
 
             // 이동방향 판단 (targetX가 크면 오른쪽, 작으면 왼쪽)
             bool isMovingRight = targetX > startPosition.x;

@@ -106,7 +106,11 @@ namespace Hwajeon
             cook_shake_count = 30;
 
             string filePath = Path.Combine(Application.streamingAssetsPath, SettingRelativePath);
-            if (File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (File.Exists(filePath))
             {
                 string[] lines = File.ReadAllLines(filePath);
                 ParseSettingData(lines);

@@ -83,6 +83,7 @@ namespace Games.Tests
             }
             Assert.True(g.Active("Result"));
             Assert.Equal("성공!", g.Text("ResultMessage"));
+            Assert.EndsWith(" 동안\n술 다섯병을 빚었어요!", g.Text("ResultTime"));
             Assert.Equal(5, g.Obj("BottleIcons").transform.Cast<Transform>().Count(t => t.gameObject.activeSelf));
         }
 
@@ -101,6 +102,7 @@ namespace Games.Tests
             g.Do("wait 109");
             Assert.True(g.Active("Result"));
             Assert.Equal("실패!", g.Text("ResultMessage"));
+            Assert.Matches(@"^02:0\d 동안\n술 한병을 빚었어요!$", g.Text("ResultTime"));
             Assert.Equal(new[] { (int)first }, Enumerable.Range(0, 5).Where(i => g.Obj("Bottle" + (i + 1)).activeSelf));
 
             g.Do("click ResetButton");

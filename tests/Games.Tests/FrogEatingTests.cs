@@ -74,12 +74,16 @@ namespace Games.Tests
             Assert.Equal($"총 {play.GetCount()}개의 개구리알을\n먹었어요!", g.Text("ResultCount"));
         }
 
-        [Fact]
-        public void TheManualPausesTheFallAndTheSettingsSetTheSpeeds()
+        // The web player reads the settings over a web request and shows the on-screen stick that the keyboard replaces.
+        [Theory]
+        [InlineData(null, false)]
+        [InlineData("WebGLPlayer", true)]
+        public void TheManualPausesTheFallAndTheSettingsSetTheSpeeds(string platform, bool joystick)
         {
             using (Game.Data("StreamingAssets/FrogEating/setting.txt", "fall_speed=100\ncharacter_speed=300\ncharacter_size=2\n"))
             {
-                var g = new Game("FrogEating").Do("click StartButton", "wait 5", "click PlayManualButton");
+                var g = new Game("FrogEating", platform).Do("click StartButton", "wait 5", "click PlayManualButton");
+                Assert.Equal(joystick, g.Active("Joystick"));
                 Assert.True(g.Active("Manual"));
                 Transform egg = g.Obj("Field").transform.Cast<Transform>().First(i => i.name.StartsWith("Item"));
                 float y = egg.localPosition.y;

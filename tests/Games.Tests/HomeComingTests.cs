@@ -110,13 +110,15 @@ namespace Games.Tests
             Assert.False(g.Active("Result"));
         }
 
-        [Fact]
-        public void TheSettingsChangeTheSpeedsAndAMissingSpeedKeepsTheRoadMoving()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("WebGLPlayer")]
+        public void TheSettingsChangeTheSpeedsAndAMissingSpeedKeepsTheRoadMoving(string platform)
         {
             const string file = "StreamingAssets/HomeComing/setting.txt";
             using (Game.Data(file, "background_speed=300\nbalance_recovery_rate=8\nfall_acceleration=2\n"))
             {
-                var g = new Game("HomeComing").Do("click StartButton", "wait 2");
+                var g = new Game("HomeComing", platform).Do("wait 0.1", "click StartButton", "wait 2");
                 Assert.InRange(g.Pos("Tile0").x, -620, -600);
                 Assert.Equal("쓰러짐 강도 : 2.0", g.Text("FallAccelerationSlider/Label"));
                 g.Do("wait 2.5");
@@ -124,7 +126,7 @@ namespace Games.Tests
 
                 using (Game.Data(file, "balance_recovery_rate=8\n"))
                 {
-                    g = new Game("HomeComing").Do("click StartButton", "wait 2");
+                    g = new Game("HomeComing", platform).Do("wait 0.1", "click StartButton", "wait 2");
                     Assert.InRange(g.Pos("Tile0").x, -210, -200);
                 }
             }

@@ -52,13 +52,16 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void OneSeasoningThenWaterOrMilkMakeTheDough()
+        public void SeasoningsThenWaterOrMilkMakeTheDough()
         {
             var g = Step2(Step1(new Game("Hwajeon").Do("click StartButton"), "Gukhwa_1", "Gukhwa_2", "Gukhwa_3"));
-            g.Do("click WaterButton", "click CinnamonButton", "click SugarButton", "click MilkButton", "wait 1.6");
+            g.Do("click WaterButton", "click CinnamonButton", "click SugarButton", "click SaltButton", "click WaterButton",
+                "click MilkButton", "wait 1.6");
             Assert.Equal("dough_cinnamon", g.Get<Image>("DoughResult").sprite.name);
             var step3 = g.Get<GameStep_3>("Step3");
-            Assert.True(step3.HasSelectedCinnamon && !step3.HasSelectedSugar && step3.HasSelectedMilk);
+            Assert.True(step3.HasSelectedCinnamon && step3.HasSelectedSugar && step3.HasSelectedSalt);
+            Assert.True(step3.HasSelectedWater && !step3.HasSelectedMilk);
+            Assert.Equal(30, step3.GetScore());
             g.Do("wait 0.5");
             Assert.True(g.Active("Step4"));
         }

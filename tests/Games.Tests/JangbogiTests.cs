@@ -52,8 +52,11 @@ namespace Games.Tests
             g.Do("click Slot1");
             Assert.Equal("", g.Get<JangbogiPlacedIngredient>("Slot1").ingredientId);
             Assert.True(g.Obj("carrot").activeSelf);
+            Buy(g, "carrot");
+            Assert.Equal("carrot", g.Get<JangbogiPlacedIngredient>("Slot1").ingredientId);
+            Assert.True(g.Get<UnityEngine.UI.Image>("Slot1/Filled").enabled);
 
-            foreach (string id in new[] { "squid", "anchovy", "chicken" }) Buy(g, id);
+            foreach (string id in new[] { "squid", "anchovy" }) Buy(g, id);
             Assert.False(g.Active("Result"));
             Buy(g, "beef");
             Assert.True(g.Active("Result"));

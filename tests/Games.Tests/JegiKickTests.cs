@@ -63,6 +63,13 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AJegiThatEndsItsArcHighFallsAndTakesAHeart()
+        {
+            var g = new Game("JegiKick").Do("click StartButton", "key Return", "wait 9");
+            Assert.False(g.Active("Heart3"));
+        }
+
+        [Fact]
         public void WhileTheManualIsOpenTheJegiDoesNotMove()
         {
             var g = new Game("JegiKick").Do("click StartButton", "wait 1.5", "click PlayManualButton");

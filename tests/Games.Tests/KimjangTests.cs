@@ -36,6 +36,17 @@ namespace Games.Tests
         static Game Round(Game g, int cups) => Step5(Step4(Step3(Step2(Step1(g.Do("click StartButton")), cups))));
 
         [Fact]
+        public void TheWebPlayerReadsTheSettingsOverAWebRequest()
+        {
+            using (Game.Data("StreamingAssets/Kimjang/setting.txt", "cooking_duration=7\ncook_shake_count=5\n"))
+            {
+                var manager = new Game("Kimjang", "WebGLPlayer").Do("wait 0.1").Get<Kimjang.KimjangGameManager>("KimjangGameManager");
+                Assert.Equal(7, manager.cooking_duration);
+                Assert.Equal(5, manager.cook_shake_count);
+            }
+        }
+
+        [Fact]
         public void ThirtyCutsLeadToTheSaltStep()
         {
             var g = new Game("Kimjang").Do("click StartButton", "click CutButton");

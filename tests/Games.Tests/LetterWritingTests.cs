@@ -29,7 +29,7 @@ namespace Games.Tests
             Assert.False(g.Active("PaperButtons"));
 
             g.Do("type To 가나다라마바사아자차카");
-            Assert.Equal("가나다라마바사아자", Field(g, "To"));
+            Assert.Equal("가나다라마바사아자차", Field(g, "To"));
             Assert.True(g.Active("AlertPanel"));
             Assert.Equal("더 이상 입력할 수 없어요.", g.Text("AlertText"));
 

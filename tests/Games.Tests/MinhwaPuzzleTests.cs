@@ -46,6 +46,9 @@ namespace Games.Tests
             Assert.Equal("남은 시간 02:59", g.Text("TimeText"));
             Assert.Equal(180f, g.Get<Slider>("TimeSlider").maxValue);
             Assert.Equal(4, g.Get<GamePlay>("Play").currentStage);
+
+            g = new Game("MinhwaPuzzle", "WebGLPlayer").Do("wait 0.1", "click Group1Button");
+            Assert.Equal("까치호랑이", g.Text("StageName"));
         }
 
         [Fact]

@@ -102,6 +102,25 @@ namespace Games.Tests
         }
 
         [Fact]
+        public void AnEarlierFailedStageFailsTheGameThoughTheLastIsCleared()
+        {
+            var g = new Game("Monaegi").Do("click StartButton");
+            for (int stage = 1; stage <= 2; stage++)
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    Wrong(g, 0);
+                    g.Do("wait 0.8");
+                }
+                Assert.Equal($"{stage}단계 실패", g.Text("StageResultText"));
+                g.Do("click NextButton");
+            }
+            for (int r = 0; r < 20; r++) PlayRound(g);
+            Assert.True(g.Active("Result"));
+            Assert.Equal("실패", g.Text("ResultTitle"));
+        }
+
+        [Fact]
         public void ManualAndAResetDuringARoundChangeStartAgainAndTakeInput()
         {
             var g = new Game("Monaegi").Do("click ManualButton");

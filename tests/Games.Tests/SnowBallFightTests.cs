@@ -50,12 +50,14 @@ namespace Games.Tests
             Assert.Equal(clock + "의 시간을\n기록했어요!", g.Text("ResultDetail"));
         }
 
-        [Fact]
-        public void TheManualPausesAndTheSettingsSetTheSpeeds()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("WebGLPlayer")]
+        public void TheManualPausesAndTheSettingsSetTheSpeeds(string platform)
         {
             using (Game.Data("StreamingAssets/SnowballFight/setting.txt", "snowball_speed | 600\ncharacter_speed | 800\n"))
             {
-                var g = new Game("SnowBallFight").Do("click StartButton", "wait 4.5", "click PlayManualButton");
+                var g = new Game("SnowBallFight", platform).Do("wait 0.1", "click StartButton", "wait 4.5", "click PlayManualButton");
                 Assert.True(g.Active("Manual"));
                 Assert.Equal("눈뭉치 속도 : 600", g.Text("SnowballSpeedSlider/Label"));
                 string time = g.Text("TimeText");

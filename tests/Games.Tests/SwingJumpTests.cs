@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,8 +14,8 @@ namespace Games.Tests
         }
 
         // Pumps the swing as a person would, pressing the arrow in the direction it moves, then jumps on the way up
-        // through 40..50 degrees once the swing goes past 60.
-        static void SwingAndJump(Game g)
+        // through 40..50 degrees on the given side (1 right, -1 left) once the swing goes past 60.
+        static void SwingAndJump(Game g, int side = 1)
         {
             float last = Angle(g), highest = 0f;
             g.Steer("RightArrow");
@@ -24,7 +25,7 @@ namespace Games.Tests
                 float a = Angle(g);
                 highest = Mathf.Max(highest, Mathf.Abs(a));
                 string want = a >= last ? "RightArrow" : "LeftArrow";
-                if (highest > 60f && a > 40f && a < 50f && a > last)
+                if (highest > 60f && side * a > 40f && side * a < 50f && side * a > side * last)
                 {
                     g.Steer(null).Do("key Space");
                     return;
@@ -62,6 +63,15 @@ namespace Games.Tests
             Assert.Equal("2단계", g.Text("ResultStep"));
             Assert.Equal(best + "m만큼 신발을\n날렸어요!", g.Text("ResultDistance"));
             Assert.Empty(g.Player.Errors);
+        }
+
+        [Fact]
+        public void AJumpSwingingLeftGetsTheAngleBonusToo()
+        {
+            var g = new Game("SwingJump").Do("click StartButton");
+            SwingAndJump(g, -1);
+            string bonus = g.Log.Last(l => l.StartsWith("additionalBonus: "));
+            Assert.True(float.Parse(bonus.Substring("additionalBonus: ".Length), System.Globalization.CultureInfo.InvariantCulture) > 0f);
         }
 
         [Fact]

@@ -270,12 +270,12 @@ namespace Kongbokgi
         {
             if (BeanInPot)
             {
-                SetActiveLevelChild(beanVisual, level);
+                SetActiveLevelChild(beanVisual, BeanCookingLevel);
             }
 
             if (BarleyInPot)
             {
-                SetActiveLevelChild(barleyVisual, level);
+                SetActiveLevelChild(barleyVisual, BarleyCookingLevel);
             }
 
             SetActiveLevelChild(potVisual, level);

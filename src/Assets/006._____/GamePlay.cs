@@ -353,7 +353,7 @@ namespace PelveTia.GyeonwooJiknyeo
             }
             else if (stageContainer != null)
             {
-                stageTr = stageContainer.GetChild(_currentStageIndex);
+                stageTr = _currentStageIndex < stageContainer.childCount ? stageContainer.GetChild(_currentStageIndex) : null;
                 if (stageTr == null) return;
                 stageGroupComp = stageTr.GetComponent<GyeonwooStageGroup>();
             }

@@ -86,7 +86,11 @@ namespace Kimjang
             this.cook_shake_count = 30;
 
             string filePath = System.IO.Path.Combine(Application.streamingAssetsPath, SettingRelativePath);
-            if (System.IO.File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (System.IO.File.Exists(filePath))
             {
                 //PC에서 테스트
                 string[] lines = System.IO.File.ReadAllLines(filePath);

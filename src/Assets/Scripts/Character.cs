@@ -153,7 +153,7 @@ public class Character : MonoBehaviour
             if (currentAngleAbs >= bonusMinAngle && currentAngleAbs <= bonusMaxAngle)
             {
                 float deviation = Mathf.Abs(currentAngleAbs - optimalAngle);
-                additionalBonus = (1f - deviation / maxDeviation) * angularVelocity * 1000;
+                additionalBonus = (1f - deviation / maxDeviation) * Mathf.Abs(angularVelocity) * 1000;
                 Debug.Log("additionalBonus: " + additionalBonus);
             }
 

@@ -564,6 +564,7 @@ namespace ColorMatchingGame
 
             // 스테이지 클리어 시 시간 카운트 중지
             isStageTimeLimitActive = false;
+            gameState = PlayState.MissionClear;
 
             // 스테이지 클리어 사인 표시
             ShowStageClearSign();

@@ -100,6 +100,7 @@ namespace PelveTia.Monaegi
         private float _stageRemainingTime;
         private bool _isStageTimerActive;
         private bool _allRoundsClearedSuccessfully;
+        private bool _anyStageFailed;
         private float _prevJoyHorizontal;
         private float _prevJoyVertical;
 
@@ -261,6 +262,7 @@ namespace PelveTia.Monaegi
         {
             if (npcObject == null || _roundIndicators == null) return;
             int roundCount = GetCurrentStageRoundCount();
+            if (roundCount >= _roundIndicators.Count) return;
             var indicatorRect = _roundIndicators[roundCount].transform as RectTransform;
             npcObject.anchoredPosition = new Vector2(indicatorRect.anchoredPosition.x, npcObject.anchoredPosition.y);
         }
@@ -282,6 +284,7 @@ namespace PelveTia.Monaegi
             _prevJoyVertical = 0f;
             _score = 0;
             _allRoundsClearedSuccessfully = false;
+            _anyStageFailed = false;
             _isStageResultShowing = false;
             _showingRoundCompleted = false;
             _remainingHearts = hearts != null && hearts.Length > 0 ? hearts.Length : 3;
@@ -668,11 +671,12 @@ namespace PelveTia.Monaegi
             yield return new WaitForSeconds(roundCompletedDisplayDuration);
 
             _showingRoundCompleted = false;
+            if (!_isStageTimerActive) yield break;
 
             if (_currentRoundIndex < GetCurrentStageRoundCount())
                 StartNewRound();
             else if (_currentStageIndex >= TotalStageCount - 1)
-                EndGame(completedSuccessfully);
+                EndGame(completedSuccessfully && !_anyStageFailed);
             else
                 ShowStageResultPanel(completedSuccessfully);
         }
@@ -695,6 +699,7 @@ namespace PelveTia.Monaegi
         {
             StopStageTimer();
             _isStageResultShowing = true;
+            if (!stageCleared) _anyStageFailed = true;
             if (startMessageObject != null) startMessageObject.SetActive(false);
             if (GameManager.Instance != null)
                 GameManager.Instance.ShowStageResult(CurrentStageIndex, stageCleared);

@@ -337,7 +337,7 @@ namespace PelveTia.LetterWriting
                 return '\0';
             }
 
-            if (max > 0 && text.Length >= max - 1)
+            if (max > 0 && text.Length >= max)
             {
                 ShowCharacterLimitAlert();
                 return '\0';
@@ -348,7 +348,7 @@ namespace PelveTia.LetterWriting
 
         private char OnValidateRecipientInput(string text, int charIndex, char addedChar, int max)
         {
-            if (max > 0 && text.Length >= max - 1)
+            if (max > 0 && text.Length >= max)
             {
                 ShowCharacterLimitAlert();
                 return '\0';

@@ -22,6 +22,12 @@ namespace ColorMatchingGame
                 resultMessageText.text = isMissionFail ? "실패!" : "성공!";
             }
 
+            if (timeText != null)
+            {
+                timeText.text = string.Format("{0:00}:{1:00} 동안\n술 {2}을 빚었어요!",
+                    (int)survivalTime / 60, (int)survivalTime % 60, GetBottleCountText(completedBottleCount));
+            }
+
             UpdateCompletedBottleIcons(completedTargetTypes);
         }
 

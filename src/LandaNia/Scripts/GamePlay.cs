@@ -197,15 +197,15 @@ namespace MinhwaPuzzle
             string stagePath = $"{stagePathPrefix}{currentStage}";
             Debug.Log("stagePath: " + stagePath);
 
-            puzzleBoard.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-            puzzleBoard.transform.localRotation = Quaternion.identity;
-            yield return null;
-
             if (piecePrefab == null || puzzleBoard == null || piecePoolRoot == null)
             {
                 Debug.LogWarning("[MinhwaPuzzle] piecePrefab, puzzleBoard, piecePoolRoot 중 하나가 비어 있습니다.");
                 yield break;
             }
+
+            puzzleBoard.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+            puzzleBoard.transform.localRotation = Quaternion.identity;
+            yield return null;
 
             piecePrefab.gameObject.SetActive(false);
 

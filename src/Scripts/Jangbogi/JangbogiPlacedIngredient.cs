@@ -87,11 +87,16 @@ namespace Jangbogi
             if (basket != null)
                 basket.TryGetBasketIconNormalSprite(ingredientId, out large);
 
-            if (large != null)
+            if (large != null && filledVisual != null)
             {
                 filledVisual .GetComponent<Image>().sprite = large;
                 filledVisual .GetComponent<Image>().SetNativeSize();
             }
+
+            if (itemButton != null && itemButton.image != null)
+                itemButton.image.enabled = true;
+            if (largeIconImage != null)
+                largeIconImage.enabled = true;
 
             ApplyVisualState(true);
             WireItemButton();

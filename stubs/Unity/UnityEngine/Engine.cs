@@ -480,7 +480,10 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.WindowsPlayer;
         public static string dataPath => StandIn.Engine.dataRoot;
-        public static string streamingAssetsPath => System.IO.Path.Combine(StandIn.Engine.dataRoot, "StreamingAssets");
+        // In a web player the StreamingAssets folder is an address beside the page, read with UnityWebRequest.
+        public static string streamingAssetsPath => platform == RuntimePlatform.WebGLPlayer
+            ? "file://" + StandIn.Engine.dataRoot.TrimEnd('/') + "/StreamingAssets"
+            : System.IO.Path.Combine(StandIn.Engine.dataRoot, "StreamingAssets");
         // The page's address in a web player, "" elsewhere.
         public static string absoluteURL =>
             platform == RuntimePlatform.WebGLPlayer ? "file://" + StandIn.Engine.dataRoot.TrimEnd('/') + "/index.html" : "";

@@ -15,6 +15,7 @@ namespace UnityEngine
 
     public sealed class HideInInspector : Attribute { }
 
+    [AttributeUsage(AttributeTargets.Field)]
     public sealed class TooltipAttribute : PropertyAttribute
     {
         public TooltipAttribute(string tooltip) { }

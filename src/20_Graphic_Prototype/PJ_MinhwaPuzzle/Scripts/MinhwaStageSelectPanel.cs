@@ -73,6 +73,11 @@ namespace MinhwaPuzzle
         {
             string filePath = System.IO.Path.Combine(Application.streamingAssetsPath, SettingRelativePath);
             string[] lines;
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+                return;
+            }
             if (System.IO.File.Exists(filePath))
             {
                 lines = System.IO.File.ReadAllLines(filePath);
@@ -223,6 +228,8 @@ namespace MinhwaPuzzle
                 return;
             selectionSignImage.sprite = null;
             selectionSignImage.enabled = false;
+            selectionBgImage.sprite = null;
+            selectionBgImage.enabled = false;
         }
 
         /// <summary>

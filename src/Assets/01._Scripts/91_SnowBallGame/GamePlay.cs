@@ -45,6 +45,7 @@ namespace SnowBallFight
         // 눈뭉치 생성 제어를 위한 변수
         private Coroutine spawnSnowballCoroutine = null;
         private Coroutine freezeCoroutine = null;
+        private Coroutine countdownCoroutine = null;
         private float currentSpawnInterval = 5f; // 현재 적용중인 생성 간격, 5초부터 시작
         private float currentSpawnCount = 1f; // 현재 적용중인 생성 개수
         private const float INTERVAL_MULTIPLIER = 0.9f; // 간격 곱셈 계수 (발사마다 감소)
@@ -221,7 +222,7 @@ namespace SnowBallFight
                 // 카운트다운 사용 설정이 활성화된 경우에만 카운트다운 시작
                 if (useCountdown)
                 {
-                    StartCoroutine(StartGameCountdown());
+                    countdownCoroutine = StartCoroutine(StartGameCountdown());
                 }
                 else
                 {
@@ -575,6 +576,7 @@ namespace SnowBallFight
             // 경과 시간 추적
             float elapsedTime = 0f;
             float freezeDuration = 1f; // 1초 동안 얼어붙음
+            frozenSign.gameObject.SetActive(true); // 빙결 슬라이더 표시
             
             while (elapsedTime < freezeDuration)
             {
@@ -589,6 +591,7 @@ namespace SnowBallFight
             // 빙결 해제
             isFrozen = false;
             freezeCoroutine = null;
+            frozenSign.gameObject.SetActive(false);
             
             // 빙결 효과 숨기기
             if (frozenEffect != null)
@@ -649,6 +652,13 @@ namespace SnowBallFight
             {
                 StopCoroutine(spawnSnowballCoroutine);
                 spawnSnowballCoroutine = null;
+            }
+
+            // 카운트다운 코루틴 중지
+            if (countdownCoroutine != null)
+            {
+                StopCoroutine(countdownCoroutine);
+                countdownCoroutine = null;
             }
             
             // 빙결 코루틴 중지

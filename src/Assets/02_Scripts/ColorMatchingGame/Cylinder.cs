@@ -89,7 +89,7 @@ namespace ColorMatchingGame
         {
             if (CheckMatch())
             {
-                return slots[0].itemType;
+                return slots.Find(slot => !slot.IsEmpty()).itemType;
             }
             return null;
         }

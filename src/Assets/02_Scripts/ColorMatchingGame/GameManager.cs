@@ -51,7 +51,7 @@ namespace ColorMatchingGame
         {
             introPanel.SetActive(false);
             manualPanel.SetActive(false);
-            stageResultPanel.SetActive(false);
+            if (stageResultPanel != null) stageResultPanel.SetActive(false);
             gamePlay.gameObject.SetActive(false);
             resultManager.gameObject.SetActive(false);
 
@@ -73,7 +73,9 @@ namespace ColorMatchingGame
                     resultManager.gameObject.SetActive(true);
                     bool isFail = gamePlay.gameState == GamePlay.PlayState.MissionFail;
                     if (!isFail)
-                        stageResultPanel.SetActive(true);
+                    {
+                        if (stageResultPanel != null) stageResultPanel.SetActive(true);
+                    }
                     else if (gamePlay.stageResultView != null)
                         gamePlay.stageResultView.Hide();
 
@@ -122,7 +124,11 @@ namespace ColorMatchingGame
 
             string path = Path.Combine(Application.streamingAssetsPath , "MatchingGame/setting.txt");
 
-            if (File.Exists(path))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(path));
+            }
+            else if (File.Exists(path))
             {
                 string[] lines = File.ReadAllLines(path);
                 ParseSettingData(lines);
@@ -149,6 +155,7 @@ namespace ColorMatchingGame
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
        
+            www.Dispose();
         }
 
         /// <summary>

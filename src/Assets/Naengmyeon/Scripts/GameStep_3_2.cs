@@ -23,7 +23,7 @@ namespace NaengmyeonGame
         /// <summary>
         /// 단계 진입 시 초기화
         /// </summary>
-        [Tooltip("GameStep_3에서 선택한 면 인덱스(0,1,…)에 대응하는 Animator Trigger. 비어 있거나 해당 칸이 비면 \"noodle0\", \"noodle1\" 형식 사용.")]
+        // GameStep_3에서 선택한 면 인덱스(0,1,…)에 대응하는 Animator Trigger. 비어 있거나 해당 칸이 비면 "noodle0", "noodle1" 형식 사용.
         public void Initialize()
         {
             if (NaengmyeonGameManager.instance.cookingDuration <= 0)

@@ -58,7 +58,7 @@ namespace HwajeonGame
 
         public void OnClickSeasoningSugar()
         {
-            if (_phase != InternalPhase.Seasoning)
+            if (_phase == InternalPhase.Done)
             {
                 return;
             }
@@ -74,7 +74,7 @@ namespace HwajeonGame
 
         public void OnClickSeasoningSalt()
         {
-            if (_phase != InternalPhase.Seasoning)
+            if (_phase == InternalPhase.Done)
             {
                 return;
             }
@@ -90,7 +90,7 @@ namespace HwajeonGame
 
         public void OnClickSeasoningCinnamon()
         {
-            if (_phase != InternalPhase.Seasoning)
+            if (_phase == InternalPhase.Done)
             {
                 return;
             }

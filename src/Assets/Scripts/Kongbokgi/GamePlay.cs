@@ -270,6 +270,7 @@ namespace Kongbokgi
             }
 
             SetAllExtraItemButtonsActive(false);
+            CancelSpatulaDeactivateRoutine();
 
             if (!potController.SpatulaInPot)
                 potController.ActivateSpatulaInPot();

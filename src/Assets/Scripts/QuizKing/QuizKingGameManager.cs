@@ -36,7 +36,7 @@ namespace QuizKing
             Play,
             Result
         }
-        private QuizKingQuestionData[] questions;
+        private QuizKingQuestionData[] questions = new QuizKingQuestionData[0];
         private int questionCount = 10;
         private int answerCount = 0;
         private int correctChoiceIndex;
@@ -65,9 +65,11 @@ namespace QuizKing
                 if (request.result != UnityWebRequest.Result.Success)
                 {
                     Debug.LogWarning("JSON 파일 로드 실패: " + request.error);
+                    request.Dispose();
                     yield break;
                 }
                 jsonContent = request.downloadHandler.text;
+                request.Dispose();
             }
             else if (File.Exists(filePath))
             {

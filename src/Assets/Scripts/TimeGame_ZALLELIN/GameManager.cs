@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Networking;   // WebRequest
 using System.IO;    // FileStream
 using System.Text;    // 인코딩
+using System.Globalization;
 
 namespace ApplePicking
 {
@@ -125,7 +126,11 @@ namespace ApplePicking
             // StreamingAssets 안에 txt 파일을 가져옴
             string filePath = System.IO.Path.Combine(Application.streamingAssetsPath,"ApplePicking/setting.txt");
 
-            if (System.IO.File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (System.IO.File.Exists(filePath))
             {
                 // 파일의 모든 데이터를 배열에 저장
                 string[] lines = System.IO.File.ReadAllLines(filePath);
@@ -156,6 +161,7 @@ namespace ApplePicking
             {
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
+            www.Dispose();
         }
 
         // 설정 데이터 파싱
@@ -181,7 +187,7 @@ namespace ApplePicking
 
                 if (settingData[0].Equals("spawn_interval"))
                 {
-                    spawnInterval = float.Parse(settingData[1]);
+                    spawnInterval = float.Parse(settingData[1], CultureInfo.InvariantCulture);
                 }
             }
 

@@ -99,7 +99,7 @@ namespace SamgyetangGame
         {
             Samgyetang.SamgyetangGameManager.instance.PlaySound(Samgyetang.SamgyetangGameManager.SoundType.Button);
             StopAllCoroutines();
-            OnClickNextStep();
+            GamePlay.instance.OnClickNextStep();
         }
 
         public int GetScore()

@@ -2,6 +2,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.Networking;
+using System.Globalization;
 
 namespace HomeComing
 {
@@ -107,7 +108,11 @@ namespace HomeComing
         void LoadSetting()
         {
             string filePath = System.IO.Path.Combine(Application.streamingAssetsPath, "HomeComing/setting.txt");
-            if (System.IO.File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (System.IO.File.Exists(filePath))
             {
                 string[] lines = System.IO.File.ReadAllLines(filePath);
                 ParseSettingData(lines);
@@ -132,6 +137,7 @@ namespace HomeComing
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
 
+            www.Dispose();
         } // LoadSettingWebGL 끝
 
         /// <summary>
@@ -158,15 +164,15 @@ namespace HomeComing
                     // 배경 스크롤 속도
                     if (parts[0].Equals("background_speed"))
                     {
-                        backgroundSpeed = float.Parse(parts[1]);
+                        backgroundSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("balance_recovery_rate"))
                     {
-                        balanceRecoveryRate = float.Parse(parts[1]);
+                        balanceRecoveryRate = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("fall_acceleration"))
                     {
-                        fallAcceleration = float.Parse(parts[1]);
+                        fallAcceleration = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                 } // if(!string.IsNullOrEmpty(line) && !line.StartsWith("#")) 끝
             } // 반복문 끝

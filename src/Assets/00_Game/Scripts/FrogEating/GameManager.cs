@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
+using System.Globalization;
 
 namespace FrogEating
 {
@@ -99,7 +100,11 @@ namespace FrogEating
         {
             string filePath = System.IO.Path.Combine(Application.streamingAssetsPath, "FrogEating/setting.txt");
 
-            if (System.IO.File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (System.IO.File.Exists(filePath))
             {
                 string[] lines = System.IO.File.ReadAllLines(filePath);
                 ParseSettingData(lines);
@@ -125,6 +130,7 @@ namespace FrogEating
             {
                 Debug.LogError("설정 파일 로드 실패: " + www.error);
             }
+            www.Dispose();
         }
 
         void ParseSettingData(string[] lines)
@@ -151,39 +157,39 @@ namespace FrogEating
 
                 if (data[0].Equals("fall_speed"))
                 {
-                    fallSpeed = float.Parse(data[1]);
+                    fallSpeed = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("max_play_time"))
                 {
-                    maxPlayTime = float.Parse(data[1]);
+                    maxPlayTime = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("character_speed"))
                 {
-                    characterSpeed = float.Parse(data[1]);
+                    characterSpeed = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("character_size"))
                 {
-                    characterSize = float.Parse(data[1]);
+                    characterSize = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("green_egg_spawn_interval"))
                 {
-                    greenFrogEggSpawnInterval = float.Parse(data[1]);
+                    greenFrogEggSpawnInterval = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("golden_egg_spawn_interval"))
                 {
-                    goldenFrogEggSpawnInterval = float.Parse(data[1]);
+                    goldenFrogEggSpawnInterval = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("green_frog_spawn_interval"))
                 {
-                    greenFrogSpawnInterval = float.Parse(data[1]);
+                    greenFrogSpawnInterval = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("red_frog_spawn_interval"))
                 {
-                    redFrogSpawnInterval = float.Parse(data[1]);
+                    redFrogSpawnInterval = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
                 else if (data[0].Equals("tadpole_spawn_interval"))
                 {
-                    tadpoleSpawnInterval = float.Parse(data[1]);
+                    tadpoleSpawnInterval = float.Parse(data[1], CultureInfo.InvariantCulture);
                 }
             }
             

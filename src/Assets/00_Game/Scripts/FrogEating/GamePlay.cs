@@ -75,7 +75,7 @@ namespace FrogEating
                 isMobile = false; // PC에서는 키보드로 조작
             }
             
-            if (isMobile && joystickButtons != null)
+            if (!isMobile && joystickButtons != null)
             {
                 foreach (var button in joystickButtons)
                 {

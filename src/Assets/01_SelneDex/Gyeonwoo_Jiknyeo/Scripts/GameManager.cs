@@ -38,6 +38,11 @@ namespace PelveTia.GyeonwooJiknyeo
             if (playPanel != null)
                 playPanel.OnGameEnd += GoToResult;
 
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingThenShowIntro());
+                return;
+            }
             LoadSetting();
             SetState(GameState.Intro);
         }
@@ -70,6 +75,7 @@ namespace PelveTia.GyeonwooJiknyeo
                 Debug.LogError($"[견우직녀] 설정 파일 로드 실패: {www.error}");
                 _loadedStageNoteData = new List<List<NoteEntry>>(); // 빈 설정 → 기본 하드코딩 사용
             }
+            www.Dispose();
             SetState(GameState.Intro);
         }
 

@@ -39,7 +39,7 @@ namespace PelveTia.GyeonwooJiknyeo
 
         private void Awake()
         {
-            CollectKeyItems();
+            if (keyItems == null || keyItems.Count == 0) CollectKeyItems();
             if (bgmAudioSource == null)
                 bgmAudioSource = GetComponent<AudioSource>();
         }

@@ -93,13 +93,13 @@ namespace PelveTia.GyeonwooJiknyeo
             value = value.Trim();
             float total = 0f;
             var matchMin = Regex.Match(value, @"(\d+)\s*분");
-            if (matchMin.Success && float.TryParse(matchMin.Groups[1].Value, out float min))
+            if (matchMin.Success && float.TryParse(matchMin.Groups[1].Value, NumberStyles.Any, CultureInfo.InvariantCulture, out float min))
                 total += min * 60f;
             var matchSec = Regex.Match(value, @"(\d+)\s*초");
-            if (matchSec.Success && float.TryParse(matchSec.Groups[1].Value, out float sec))
+            if (matchSec.Success && float.TryParse(matchSec.Groups[1].Value, NumberStyles.Any, CultureInfo.InvariantCulture, out float sec))
                 total += sec;
             if (total > 0f) return total;
-            if (float.TryParse(value, out float raw))
+            if (float.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out float raw))
                 return raw;
             return 0f;
         }

@@ -27,9 +27,9 @@ namespace Jangbogi
         [Range(0f, 1f)]
         [SerializeField] private float alphaHitTestMinimumThreshold = 0.01f;
         [Tooltip("비우면 같은 오브젝트의 Image에 적용합니다. 알파 히트는 스프라이트 텍스처 Read/Write가 켜져 있어야 합니다.")]
-        private Image graphicForAlphaHitTest;
+        [SerializeField] private Image graphicForAlphaHitTest;
         [Tooltip("비우면 첫 번째 자식 오브젝트를 선택 이펙트로 씁니다. 드래그 중에만 켜집니다.")]
-        private GameObject selectEffect;
+        [SerializeField] private GameObject selectEffect;
 
         private void Awake()
         {

@@ -91,7 +91,7 @@ public class ScreenshotCapture : MonoBehaviour
             string savedPath = SavePngToPersistentDataPath(imageData, filename);
             success = true;
             Debug.Log("텍스처 PNG 저장 완료: " + savedPath);
-            ShowSaveCompletePopup(savedPath);
+            if (useDialog) ShowSaveCompletePopup(savedPath);
         }
         catch (System.Exception e)
         {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections;
 using UnityEngine.Networking;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SnowBallFight
 {
@@ -151,7 +152,11 @@ namespace SnowBallFight
         {
             string filePath = Path.Combine(Application.streamingAssetsPath, "SnowballFight/setting.txt");
             
-            if (File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if (File.Exists(filePath))
             {
                 string[] lines = File.ReadAllLines(filePath);
                 ParseSettingData(lines);
@@ -176,6 +181,7 @@ namespace SnowBallFight
             {
                 Debug.LogWarning($"설정 파일 로드 실패. 기본값을 사용합니다: {www.error}");
             }
+            www.Dispose();
         }
         /// <summary>
         /// 설정 데이터 파싱 및 적용
@@ -200,11 +206,11 @@ namespace SnowBallFight
                     parts[i] = parts[i].Trim().ToLower();
                 }
                 if (parts[0].Equals("spawn_interval"))
-                    spawnInterval = float.Parse(parts[1]);
+                    spawnInterval = float.Parse(parts[1], CultureInfo.InvariantCulture);
                 else if (parts[0].Equals("snowball_speed"))
-                    snowballSpeed = float.Parse(parts[1]);
+                    snowballSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                 else if (parts[0].Equals("character_speed"))
-                    characterSpeed = float.Parse(parts[1]);
+                    characterSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
             }
             
             // GamePlay에 설정 적용

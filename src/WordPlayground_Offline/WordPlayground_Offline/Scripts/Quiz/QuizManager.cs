@@ -51,10 +51,12 @@ namespace Quiz
                 if (request.result == UnityWebRequest.Result.Success)
                 {
                     jsonContent = request.downloadHandler.text;
+                    request.Dispose();
                 }
                 else
                 {
                     Debug.LogWarning("JSON 파일 로드 실패: " + request.error);
+                    request.Dispose();
                     yield break; // 코루틴 종료
                 }
             }

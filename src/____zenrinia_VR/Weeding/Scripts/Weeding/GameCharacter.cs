@@ -179,6 +179,7 @@ namespace Weeding
 
             // 잡초 제거 애니메이션
             animator.Play("PlayAni", -1, 0f);  // Start from frame 0
+            yield return null; // Play는 다음 프레임에 상태를 바꿈
 
             // 애니메이션 종료 대기 
             yield return new WaitForSeconds(animator.GetCurrentAnimatorStateInfo(0).length);

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.IO;
 using System;
+using System.Globalization;
 
 namespace Weeding
 {
@@ -86,7 +87,11 @@ namespace Weeding
         {
             string filePath = Path.Combine(Application.streamingAssetsPath, "Weeding/setting.txt");
 
-            if(File.Exists(filePath))
+            if (Application.platform == RuntimePlatform.WebGLPlayer)
+            {
+                StartCoroutine(LoadSettingWebGL(filePath));
+            }
+            else if(File.Exists(filePath))
             {
                 string[] lines = File.ReadAllLines(filePath);
                 ParseSettingData(lines);
@@ -110,6 +115,7 @@ namespace Weeding
             {
                 Debug.LogError("설정 파일 로드 실패: " + www.error);
             }
+            www.Dispose();
         }
 
         void ParseSettingData(string[] lines)
@@ -135,7 +141,7 @@ namespace Weeding
 
                 if (temp[0].Equals("character_speed"))
                 {
-                    characterSpeed = float.Parse(temp[1]);
+                    characterSpeed = float.Parse(temp[1], CultureInfo.InvariantCulture);
                 }
                 else if (temp[0].Equals("weed_count_1"))
                 {
@@ -152,20 +158,20 @@ namespace Weeding
                 else if (temp[0].Equals("spawn_weed_1"))
                 {
                     var temp2 = temp[1].Split('~');
-                    spawn_weed_1[0] = float.Parse(temp2[0]);
-                    spawn_weed_1[1] = float.Parse(temp2[1]);
+                    spawn_weed_1[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
+                    spawn_weed_1[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
                 }
                 else if (temp[0].Equals("spawn_weed_2"))
                 {
                     var temp2 = temp[1].Split('~');
-                    spawn_weed_2[0] = float.Parse(temp2[0]);
-                    spawn_weed_2[1] = float.Parse(temp2[1]);
+                    spawn_weed_2[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
+                    spawn_weed_2[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
                 }
                 else if (temp[0].Equals("spawn_weed_3"))
                 {
                     var temp2 = temp[1].Split('~');
-                    spawn_weed_3[0] = float.Parse(temp2[0]);
-                    spawn_weed_3[1] = float.Parse(temp2[1]);
+                    spawn_weed_3[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
+                    spawn_weed_3[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
                 }
             }
             playPanel.SetSetting(characterSpeed, spawn_weed_1, spawn_weed_2, spawn_weed_3, weed_count_1, weed_count_2, weed_count_3);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 namespace SongpyeonEating
 {
@@ -100,23 +101,23 @@ namespace SongpyeonEating
                     }
                     if (parts[0].Equals("spawn_interval"))
                     {
-                        spawnInterval = float.Parse(parts[1]);
+                        spawnInterval = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("fall_speed"))
                     {
-                        fallSpeed = float.Parse(parts[1]);
+                        fallSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("max_play_time"))
                     {
-                        maxPlayTime = float.Parse(parts[1]);
+                        maxPlayTime = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("character_speed"))
                     {
-                        characterSpeed = float.Parse(parts[1]);
+                        characterSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                     else if (parts[0].Equals("character_size"))
                     {
-                        characterSize = float.Parse(parts[1]);
+                        characterSize = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                 }
                 playPanel.SetSetting(spawnInterval, fallSpeed, maxPlayTime, characterSpeed, characterSize);

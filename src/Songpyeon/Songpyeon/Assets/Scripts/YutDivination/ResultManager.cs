@@ -111,6 +111,7 @@ namespace YutDivination
                 elapsedTime += Time.deltaTime;
                 yield return null;
             }
+            image.color = targetColor; // 최종 색상 보장
         }
 
 

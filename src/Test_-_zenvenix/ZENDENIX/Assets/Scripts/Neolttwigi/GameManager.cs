@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 namespace Neolttwigi
 {
@@ -100,11 +101,11 @@ namespace Neolttwigi
                             temp[i] = temp[i].Trim().ToLower(); //trim: 공백 제거, toLower : 소문자로 변환 
                             if (temp[0].Equals("jumpinput_duration"))
                             {
-                                jumpInput_duration = float.Parse(temp[1]);
+                                jumpInput_duration = float.Parse(temp[1], CultureInfo.InvariantCulture);
                             }
                             if (temp[0].Equals("play_duration"))
                             {
-                                play_duration = float.Parse(temp[1]);
+                                play_duration = float.Parse(temp[1], CultureInfo.InvariantCulture);
                             }
                             if (temp[0].Equals("maxjumppower"))
                             {

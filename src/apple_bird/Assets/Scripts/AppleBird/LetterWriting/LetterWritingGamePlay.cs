@@ -214,7 +214,7 @@ namespace PelveTia.LetterWriting
             }
 
             int max = Mathf.Max(0, titleMaxLength);
-            if (max > 0 && text.Length >= max - 1)
+            if (max > 0 && text.Length >= max)
             {
                 ShowCharacterLimitAlert();
                 return '\0';
@@ -226,7 +226,7 @@ namespace PelveTia.LetterWriting
         char OnValidateRecipientInput(string text, int charIndex, char addedChar)
         {
             int max = Mathf.Max(0, recipientMaxLength);
-            if (max > 0 && text.Length >= max - 1)
+            if (max > 0 && text.Length >= max)
             {
                 ShowCharacterLimitAlert();
                 return '\0';
