@@ -119,7 +119,7 @@ namespace Host
         {
             string[] segments = spec.Split('/');
             var found = Engine.SceneObjects().Where(g => Matches(g.transform, segments)).ToList();
-            if (found.Count(g => g.activeInHierarchy) > 0) found = found.Where(g => g.activeInHierarchy).ToList();
+            if (found.Any(g => g.activeInHierarchy)) found = found.Where(g => g.activeInHierarchy).ToList();
             if (found.Count == 0) throw new PlayerException($"No object {spec}.");
             if (found.Count > 1) throw new PlayerException($"{spec} is ambiguous: " + string.Join(", ", found.Select(PathOf)));
             return found[0];
