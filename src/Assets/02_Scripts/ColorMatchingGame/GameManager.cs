@@ -141,7 +141,7 @@ namespace ColorMatchingGame
 
         System.Collections.IEnumerator LoadSettingWebGL(string filePath)
         {
-			UnityWebRequest www = UnityWebRequest.Get(filePath);
+			using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
 
             if (www.result == UnityWebRequest.Result.Success)
@@ -155,7 +155,6 @@ namespace ColorMatchingGame
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
        
-            www.Dispose();
         }
 
         /// <summary>

@@ -60,16 +60,14 @@ namespace QuizKing
             string jsonContent = "";
             if (Application.platform == RuntimePlatform.WebGLPlayer)
             {
-                UnityWebRequest request = UnityWebRequest.Get(filePath);
+                using UnityWebRequest request = UnityWebRequest.Get(filePath);
                 yield return request.SendWebRequest();
                 if (request.result != UnityWebRequest.Result.Success)
                 {
                     Debug.LogWarning("JSON 파일 로드 실패: " + request.error);
-                    request.Dispose();
                     yield break;
                 }
                 jsonContent = request.downloadHandler.text;
-                request.Dispose();
             }
             else if (File.Exists(filePath))
             {

@@ -146,7 +146,7 @@ namespace ApplePicking
         // 웹 빌드용
         private IEnumerator LoadSettingWebGL(string filePath)
         {
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
 
             if (www.result == UnityWebRequest.Result.Success)
@@ -161,7 +161,6 @@ namespace ApplePicking
             {
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
-            www.Dispose();
         }
 
         // 설정 데이터 파싱

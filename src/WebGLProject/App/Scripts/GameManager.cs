@@ -123,7 +123,7 @@ namespace HomeComing
         IEnumerator LoadSettingWebGL(string filePath)
         {
             // UnityWebRequest로 텍스트 파일 다운로드
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
 
             if (www.result == UnityWebRequest.Result.Success)
@@ -137,7 +137,6 @@ namespace HomeComing
                 Debug.LogWarning("설정 파일 로드 실패. 기본값을 사용합니다: " + www.error);
             }
 
-            www.Dispose();
         } // LoadSettingWebGL 끝
 
         /// <summary>

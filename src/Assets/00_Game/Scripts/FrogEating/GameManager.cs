@@ -117,7 +117,7 @@ namespace FrogEating
     
         IEnumerator LoadSettingWebGL(string filePath)
         {
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
 
             if (www.result == UnityWebRequest.Result.Success)
@@ -130,7 +130,6 @@ namespace FrogEating
             {
                 Debug.LogError("설정 파일 로드 실패: " + www.error);
             }
-            www.Dispose();
         }
 
         void ParseSettingData(string[] lines)

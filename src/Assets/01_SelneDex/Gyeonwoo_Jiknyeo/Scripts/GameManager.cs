@@ -63,7 +63,7 @@ namespace PelveTia.GyeonwooJiknyeo
         {
             string settingPath = playPanel != null ? playPanel.settingPath : "GyeonwooJiknyeo/setting.txt";
             string fullPath = System.IO.Path.Combine(Application.streamingAssetsPath, settingPath);
-            UnityWebRequest www = UnityWebRequest.Get(fullPath);
+            using UnityWebRequest www = UnityWebRequest.Get(fullPath);
             yield return www.SendWebRequest();
             if (www.result == UnityWebRequest.Result.Success)
             {
@@ -75,7 +75,6 @@ namespace PelveTia.GyeonwooJiknyeo
                 Debug.LogError($"[견우직녀] 설정 파일 로드 실패: {www.error}");
                 _loadedStageNoteData = new List<List<NoteEntry>>(); // 빈 설정 → 기본 하드코딩 사용
             }
-            www.Dispose();
             SetState(GameState.Intro);
         }
 

@@ -169,7 +169,7 @@ namespace SnowBallFight
 
         private IEnumerator LoadSettingWebGL(string filePath)
         {
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
             if (www.result == UnityWebRequest.Result.Success)
             {
@@ -181,7 +181,6 @@ namespace SnowBallFight
             {
                 Debug.LogWarning($"설정 파일 로드 실패. 기본값을 사용합니다: {www.error}");
             }
-            www.Dispose();
         }
         /// <summary>
         /// 설정 데이터 파싱 및 적용

@@ -45,18 +45,16 @@ namespace Quiz
             if (Application.platform == RuntimePlatform.WebGLPlayer)
             {
                 // WebGL에서는 네트워크 요청으로 파일을 로드해야 함
-                UnityWebRequest request = UnityWebRequest.Get(filePath);
+                using UnityWebRequest request = UnityWebRequest.Get(filePath);
                 yield return request.SendWebRequest();
                 
                 if (request.result == UnityWebRequest.Result.Success)
                 {
                     jsonContent = request.downloadHandler.text;
-                    request.Dispose();
                 }
                 else
                 {
                     Debug.LogWarning("JSON 파일 로드 실패: " + request.error);
-                    request.Dispose();
                     yield break; // 코루틴 종료
                 }
             }

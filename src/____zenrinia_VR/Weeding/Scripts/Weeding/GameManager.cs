@@ -101,7 +101,7 @@ namespace Weeding
 
         private IEnumerator LoadSettingWebGL(string filePath)
         {
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
 
             if (www.result == UnityWebRequest.Result.Success)
@@ -115,7 +115,6 @@ namespace Weeding
             {
                 Debug.LogError("설정 파일 로드 실패: " + www.error);
             }
-            www.Dispose();
         }
 
         void ParseSettingData(string[] lines)
