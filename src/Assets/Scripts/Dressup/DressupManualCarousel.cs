@@ -18,7 +18,7 @@ namespace Dressup
         public RectTransform content;
 
         [Tooltip("왼쪽부터 순서대로 4개 매뉴얼 페이지 루트")]
-        public RectTransform[] manualPages = new RectTransform[2];
+        public RectTransform[] manualPages = new RectTransform[PageCount];
 
         [Tooltip("0이면 즉시 이동")]
         public float slideDurationSeconds = 0.22f;

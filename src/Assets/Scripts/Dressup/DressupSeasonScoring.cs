@@ -350,17 +350,17 @@ namespace Dressup
 
     private static bool EvaluateRule(CategoryRule rule, string itemId)
     {
-      bool hasItem = string.IsNullOrEmpty(itemId);
+      bool isEmpty = string.IsNullOrEmpty(itemId);
       switch (rule.Kind)
       {
         case RuleKind.Unrestricted:
           return true;
 
         case RuleKind.EmptyOnly:
-          return hasItem;
+          return isEmpty;
 
         case RuleKind.AllowList:
-          if (hasItem)
+          if (isEmpty)
           {
             return rule.AllowEmpty || !rule.Required;
           }

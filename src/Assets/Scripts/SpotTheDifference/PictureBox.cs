@@ -75,8 +75,8 @@ namespace SpotTheDifference
             successSub.GetComponent<RectTransform>().anchoredPosition = position;
             successSub.gameObject.SetActive(true);
             // 메인, 서브 그림에서 모두 제거
-            originPictureContainer.Find((button.name)).gameObject.SetActive(false);
-            wrongPictureContainer.Find((button.name)).gameObject.SetActive(false);
+            originPictureContainer.Find(button.name).gameObject.SetActive(false);
+            wrongPictureContainer.Find(button.name).gameObject.SetActive(false);
         }
     }
 }
