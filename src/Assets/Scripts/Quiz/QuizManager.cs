@@ -124,10 +124,10 @@ namespace Quiz
                 case GameState.Quiz:
                     answerCount = 0;
                     // 무작위로 문제 가져오기
-                    var pickedQeustions = questions.ToList();
-                    pickedQeustions = pickedQeustions.OrderBy(x => UnityEngine.Random.value).ToList();
+                    var pickedQuestions = questions.ToList();
+                    pickedQuestions = pickedQuestions.OrderBy(x => UnityEngine.Random.value).ToList();
                     quizPlay.gameObject.SetActive(true);
-                    quizPlay.QuizStart(pickedQeustions.GetRange(0, Math.Min(questionCount, pickedQeustions.Count)));
+                    quizPlay.QuizStart(pickedQuestions.GetRange(0, Math.Min(questionCount, pickedQuestions.Count)));
                     break;
                 case GameState.Result:
                     resultPanel.gameObject.SetActive(true);

@@ -120,10 +120,10 @@ public class Character : MonoBehaviour
         if (canvas == null) return;
 
         GameObject jumper = Instantiate(jumpObjectPrefab, canvas.transform);
-        RectTransform jumpperRect = jumper.GetComponent<RectTransform>();
+        RectTransform jumperRect = jumper.GetComponent<RectTransform>();
         Shoes jumperSetting = jumper.GetComponent<Shoes>();
         
-        if (jumpperRect != null && jumperSetting != null)
+        if (jumperRect != null && jumperSetting != null)
         {            
             Vector2 uiPosition;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(
@@ -131,7 +131,7 @@ public class Character : MonoBehaviour
                 spawnPoint.position,
                 null,
                 out uiPosition);
-            jumpperRect.anchoredPosition = uiPosition;
+            jumperRect.anchoredPosition = uiPosition;
 
             float radAngle = currentAngle * Mathf.Deg2Rad;
             float gravityEffect = -9.81f * Mathf.Sin(currentAngle * Mathf.Deg2Rad);
