@@ -39,7 +39,7 @@ namespace Host.Scenes
             Image frame = b.Image("ThumbnailFrame", slide, 0, 0, 600, 500);
             Image thumbnail = b.Image("Thumbnail", b.Ui("ThumbnailArea", slide, 0, 0, 600, 500), 0, 0, 600, 500);
             b.Add<MinhwaStageSlideUI>(slide, ("stageThumbnail", thumbnail), ("thumbnailFrame", frame),
-                ("overayPanel", b.Image("Overlay", slide, 0, 0, 700, 600, false).gameObject));
+                ("overlayPanel", b.Image("Overlay", slide, 0, 0, 700, 600, false).gameObject));
             var slider = b.Add<DOTweenImageSlider>(sliderObject, ("slidePrefab", slide.GetComponent<MinhwaStageSlideUI>()),
                 ("viewport", (RectTransform)viewport.transform), ("content", (RectTransform)content.transform),
                 ("previousButton", b.Button("SlidePrevButton", slides, -500, 50, null, null)),
@@ -49,7 +49,7 @@ namespace Host.Scenes
                 b.Image("Star", b.Image("StarSlot" + (i + 1), stars, -200 + 100 * i, 0, 80, 80).gameObject, 0, 0, 80, 80);
             var nameLabel = b.Text("StageName", slides, "", 0, -260, 600);
             b.Button("StartButton", slides, 0, -450, manager, "OnStartButton");
-            b.Button("BackButton", slides, -700, -450, panel, "OnClckShowGroupSelection");
+            b.Button("BackButton", slides, -700, -450, panel, "OnClickShowGroupSelection");
             b.Add<MinhwaStageSelectPanel>(select,
                 ("selectionSignSprites", new[] { b.Sprite("sign_group1"), b.Sprite("sign_group2") }),
                 ("selectionBgSprites", new[] { b.Sprite("bg_group1"), b.Sprite("bg_group2") }),

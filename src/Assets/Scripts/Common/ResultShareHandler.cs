@@ -229,7 +229,7 @@ public class ResultShareHandler : MonoBehaviour
     /// </summary>
     public void OnInstagramShareButton()
     {
-        SocialShare.OnInstagramButtonClickNewTap();
+        SocialShare.OnInstagramButtonClickNewTab();
         if (shareUI != null)
         {
             shareUI.SetActive(false);

@@ -64,14 +64,13 @@ public class SocialShare : MonoBehaviour
     /// </summary>
     public static void OnInstagramButtonClick(string gameName = "게임")
     {
-        Byte[] image = cachedImageData;
     }
 
     /// <summary>
     /// 데스크탑 환경에서 인스타그램 공유 버튼 클릭 시 호출 (새 탭 방식)
     /// 인스타그램 주소를 연다
     /// </summary>
-    public static void OnInstagramButtonClickNewTap()
+    public static void OnInstagramButtonClickNewTab()
     {
         Application.OpenURL("https://www.instagram.com/");
     }
@@ -82,7 +81,6 @@ public class SocialShare : MonoBehaviour
     /// </summary>
     public static void OnFacebookButtonClick(string gameName = "게임")
     {
-        Byte[] image = cachedImageData;
     }
 
     /// <summary>

@@ -235,7 +235,7 @@ namespace MinhwaPuzzle
         /// <summary>
         /// Shortcut to show the group selection panel (same as ResetToGroupSelection).
         /// </summary>
-        public void OnClckShowGroupSelection()
+        public void OnClickShowGroupSelection()
         {
             if (groupSelectionRoot != null)
                 groupSelectionRoot.SetActive(true);
@@ -421,7 +421,7 @@ namespace MinhwaPuzzle
     /// </summary>
     public class MinhwaStageSlideUI : MonoBehaviour
     {
-        public GameObject overayPanel;
+        public GameObject overlayPanel;
         private const string StagePathPrefix = "MinhwaPuzzle/Stages/Stage";
 
         public Image stageThumbnail;
@@ -441,13 +441,13 @@ namespace MinhwaPuzzle
 
         public void PointerEnter()
         {
-            if (overayPanel != null)
-                overayPanel.SetActive(true);
+            if (overlayPanel != null)
+                overlayPanel.SetActive(true);
         }
         public void PointerExit()
         {
-            if (overayPanel != null)
-                overayPanel.SetActive(false);
+            if (overlayPanel != null)
+                overlayPanel.SetActive(false);
         }
 
         public void SetData(
@@ -459,8 +459,8 @@ namespace MinhwaPuzzle
             DifficultyStars = difficultyStars;
             StageResourceIndex = stageResourceIndex;
             ApplyThumbnail(StageResourceIndex);
-            if (overayPanel != null)
-                overayPanel.SetActive(false);
+            if (overlayPanel != null)
+                overlayPanel.SetActive(false);
         }
 
         /// <summary>이미 <see cref="StageResourceIndex"/>가 채워진 뒤 Inspector에 Image를 넣었을 때 등 썸네일만 다시 적용합니다.</summary>

@@ -39,8 +39,8 @@ namespace MinhwaPuzzle
         private bool[] slotFilled;
         private bool isAllFilled;
         public bool isTestMode=false;
-        public string isTestModeResourcesPath = "MinhwaPuzzle/Stages/Stage2";
-        public string isTestModeResourcesPathStartname = "image_part_";
+        public string testModeResourcesPath = "MinhwaPuzzle/Stages/Stage2";
+        public string testModeSpriteNamePrefix = "image_part_";
         /// <summary>인덱스에 해당하는 슬롯의 RectTransform (0~TotalPieces-1)</summary>
         public RectTransform GetSlotRect(int index)
         {
@@ -100,8 +100,8 @@ namespace MinhwaPuzzle
                 Image img = imgChild.GetComponent<Image>();
                 if (img == null) continue;
 
-                string spriteName = $"{isTestModeResourcesPathStartname}{i+1}";
-                string path = isTestModeResourcesPath+"/"+spriteName;
+                string spriteName = $"{testModeSpriteNamePrefix}{i+1}";
+                string path = testModeResourcesPath+"/"+spriteName;
                 Sprite spr = Resources.Load<Sprite>(path);
                 if (spr == null)
                 {

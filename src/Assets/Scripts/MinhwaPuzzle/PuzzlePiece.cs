@@ -183,7 +183,7 @@ namespace MinhwaPuzzle
             if (canvasRect != null && RectTransformUtility.ScreenPointToLocalPointInRectangle(
                 canvasRect, eventData.position, cam, out Vector2 localPoint))
             {
-                Vector2 currentLocalPos = (Vector2)canvasRect.InverseTransformPoint(rectTransform.position);
+                Vector2 currentLocalPos = canvasRect.InverseTransformPoint(rectTransform.position);
                 dragOffset = currentLocalPos - localPoint;
             }
             else

@@ -119,10 +119,10 @@ namespace MinhwaPuzzle
             resultImage.texture = tex;
             Rect tr = sprite.textureRect;
             resultImage.uvRect = new Rect(
-                tr.x / (float)tex.width,
-                tr.y / (float)tex.height,
-                tr.width / (float)tex.width,
-                tr.height / (float)tex.height
+                tr.x / tex.width,
+                tr.y / tex.height,
+                tr.width / tex.width,
+                tr.height / tex.height
             );
 
             RectTransform rt = resultImage.rectTransform;

@@ -832,7 +832,7 @@ namespace PelveTia.LetterWriting
             }
             else
             {
-                selectedLetterTypeText.text = $"{kind}";
+                selectedLetterTypeText.text = kind;
             }
         }
 
