@@ -58,7 +58,7 @@ namespace Games.Tests
             Assert.Equal("1단계 성공!", g.Text("StageResultText"));
             Assert.True(g.Active("StageClearedSign") && !g.Active("StageFailedSign"));
             g.Do("click NextButton");
-            Assert.Equal(2, g.Get<GamePlay>("Play").CurrentStageIndex);
+            Assert.Equal(2, g.Get<GamePlay>("Play").CurrentStageNumber);
             for (int r = 0; r < 15; r++) PlayRound(g);
             Assert.Equal("2단계 성공!", g.Text("StageResultText"));
             g.Do("click NextButton");
@@ -87,7 +87,7 @@ namespace Games.Tests
             g.Do("wait 120.1");
             Assert.Equal("2단계 실패", g.Text("StageResultText"));
             g.Do("click NextButton");
-            Assert.Equal(3, g.Get<GamePlay>("Play").CurrentStageIndex);
+            Assert.Equal(3, g.Get<GamePlay>("Play").CurrentStageNumber);
             Press(g, 0);
             Wrong(g, 1);
             Assert.True(g.Active("Heart2"));
@@ -133,7 +133,7 @@ namespace Games.Tests
             g.Do("click HomeButton");
             Assert.True(g.Active("Intro"));
             g.Do("click StartButton");
-            Assert.Equal(1, g.Get<GamePlay>("Play").CurrentStageIndex);
+            Assert.Equal(1, g.Get<GamePlay>("Play").CurrentStageNumber);
             Assert.Equal("0", g.Text("ScoreText"));
             Press(g, 0);
             Assert.Equal("5", g.Text("ScoreText"));

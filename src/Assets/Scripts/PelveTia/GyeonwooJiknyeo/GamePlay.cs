@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace PelveTia.GyeonwooJiknyeo
 {
     /// <summary>
-    /// 게연우식녀 게임 플레이. 키보드 입력으로 스테이지 진행.
+    /// 견우직녀 게임 플레이. 키보드 입력으로 스테이지 진행.
     /// 스테이지(GyeonwooStageGroup) 1개당 KeysPerStage(5개)의 GyeonwooKeyItem 표시.
     /// 입력 순서·정답/오답, 다음 스테이지 시 캐릭터 첫 키 위치 자동 이동.
     /// </summary>

@@ -118,7 +118,7 @@ namespace PelveTia.Monaegi
         /// 현재 플레이 중인 스테이지 번호(1부터 시작).
         /// _currentStageIndex가 0부터 시작하므로 1을 더한 값을 반환합니다.
         /// </summary>
-        public int CurrentStageIndex => _currentStageIndex + 1;
+        public int CurrentStageNumber => _currentStageIndex + 1;
 
         /// <summary>
         /// 현재 라운드에서 완료한 미션 슬롯 개수(0~11).
@@ -702,7 +702,7 @@ namespace PelveTia.Monaegi
             if (!stageCleared) _anyStageFailed = true;
             if (startMessageObject != null) startMessageObject.SetActive(false);
             if (GameManager.Instance != null)
-                GameManager.Instance.ShowStageResult(CurrentStageIndex, stageCleared);
+                GameManager.Instance.ShowStageResult(CurrentStageNumber, stageCleared);
         }
 
         /// <summary>

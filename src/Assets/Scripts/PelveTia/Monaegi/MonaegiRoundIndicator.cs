@@ -21,7 +21,7 @@ namespace PelveTia.Monaegi
 
         void Awake()
         {
-            if ((slotImages == null || slotImages.Length == 0))
+            if (slotImages == null || slotImages.Length == 0)
             {
                 CacheSlotImages();
             }

@@ -192,7 +192,7 @@ namespace PelveTia.TalnoriBingo
         /// <summary>탈 타입 ID에 맞는 스프라이트. 7(다롱이)는 talSprites[7]에서, 0~6은 해당 인덱스에서.</summary>
         public Sprite GetSprite(int talTypeId)
         {
-            if (talTypeId < 0 || talTypeId > 7 || talSprites == null)
+            if (talTypeId < 0 || talTypeId > TalDef.DalongiId || talSprites == null)
                 return null;
             if (talTypeId >= talSprites.Length)
                 return null;
@@ -306,7 +306,7 @@ namespace PelveTia.TalnoriBingo
                 if (i < 0 || i >= cells.Count || cells[i] == null)
                     return -1;
                 int id = cells[i].TalTypeId;
-                if (id == -1)
+                if (id == TalDef.EmptyId)
                     return -1;
                 if (!TalDef.IsDalongi(id))
                 {

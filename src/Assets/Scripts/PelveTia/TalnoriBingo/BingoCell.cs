@@ -14,7 +14,7 @@ namespace PelveTia.TalnoriBingo
         [Tooltip("빈 칸일 때 보여줄 배경(선택)")]
         public Image backgroundImage;
 
-        private int _talTypeId = -1;   // -1 = 빈 칸, 0~6 = 탈, 7 = 다롱이
+        private int _talTypeId = TalDef.EmptyId;   // -1 = 빈 칸, 0~6 = 탈, 7 = 다롱이
         public int TalTypeId => _talTypeId;
 
         /// <summary>배치된 상태인지(다롱이 포함).</summary>
@@ -37,7 +37,7 @@ namespace PelveTia.TalnoriBingo
 
         public void Clear()
         {
-            _talTypeId = -1;
+            _talTypeId = TalDef.EmptyId;
             if (talImage != null)
                 talImage.enabled = false;
         }

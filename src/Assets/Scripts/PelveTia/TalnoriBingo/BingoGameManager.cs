@@ -37,7 +37,7 @@ namespace PelveTia.TalnoriBingo
                 manualPanel.SetActive(false);
 
             if (playPanel != null)
-                playPanel.OnGameEnd += GoToResultWithLineCount;
+                playPanel.OnGameEnd += GoToResultWithClearedStageCount;
 
             SetState(GameState.Intro);
         }
@@ -45,10 +45,10 @@ namespace PelveTia.TalnoriBingo
         private void OnDestroy()
         {
             if (playPanel != null)
-                playPanel.OnGameEnd -= GoToResultWithLineCount;
+                playPanel.OnGameEnd -= GoToResultWithClearedStageCount;
         }
 
-        private void GoToResultWithLineCount(int clearedStageCount)
+        private void GoToResultWithClearedStageCount(int clearedStageCount)
         {
             SetState(GameState.Result, clearedStageCount);
         }

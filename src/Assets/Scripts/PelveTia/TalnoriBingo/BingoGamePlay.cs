@@ -86,7 +86,7 @@ namespace PelveTia.TalnoriBingo
 
         private void EnsureStagesConfigured()
         {
-            if (stages == null || stages.Length < 5)
+            if (stages == null || stages.Length < TalDef.StageCount)
             {
                 _activeStages = BingoStageDefaults.Create();
                 return;
@@ -251,7 +251,7 @@ namespace PelveTia.TalnoriBingo
                 var child = container.GetChild(i);
                 if (child == null)
                     continue;
-                child.gameObject.SetActive(i == stageIndex && stageIndex < 5);
+                child.gameObject.SetActive(i == stageIndex && stageIndex < TalDef.StageCount);
             }
         }
 
@@ -408,7 +408,7 @@ namespace PelveTia.TalnoriBingo
             LastClearedStageCount = _currentStageIndex + 1;
             _currentStageIndex++;
 
-            if (_currentStageIndex >= 5)
+            if (_currentStageIndex >= TalDef.StageCount)
             {
                 EndGameAllStagesCleared();
             }
@@ -468,7 +468,7 @@ namespace PelveTia.TalnoriBingo
             }
 
             bool anyShown = false;
-            for (int lineIndex = 0; lineIndex < 12 && lineIndex < beforeFlags.Length && lineIndex < afterFlags.Length; lineIndex++)
+            for (int lineIndex = 0; lineIndex < BingoCard.LineCount && lineIndex < beforeFlags.Length && lineIndex < afterFlags.Length; lineIndex++)
             {
                 if (beforeFlags[lineIndex] || !afterFlags[lineIndex]) continue;
 
@@ -499,9 +499,9 @@ namespace PelveTia.TalnoriBingo
 
         private static int LineIndexToSignTypeIndex(int lineIndex)
         {
-            if (lineIndex < 5) return 0;
-            if (lineIndex < 10) return 1;
-            if (lineIndex == 10) return 2;
+            if (lineIndex < BingoCard.Size) return 0;
+            if (lineIndex < BingoCard.Size * 2) return 1;
+            if (lineIndex == BingoCard.Size * 2) return 2;
             return 3;
         }
 
@@ -526,7 +526,7 @@ namespace PelveTia.TalnoriBingo
             _gameEnded = true;
             _isPlaying = false;
             LastGameSuccess = true;
-            LastClearedStageCount = 5;
+            LastClearedStageCount = TalDef.StageCount;
             LastBingoLineCount = _totalQualifyingBingoCount;
             OnGameEnd?.Invoke(LastClearedStageCount);
         }

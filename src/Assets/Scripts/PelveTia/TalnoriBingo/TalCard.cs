@@ -159,13 +159,13 @@ namespace PelveTia.TalnoriBingo
             if (cell != null && !cell.IsFilled && bingoCard != null && gamePlay != null)
             {
                 int cellIndex = bingoCard.GetCellIndex(cell);
-                bool isDalongi;
+                bool bingoLineCompleted;
                 if (cellIndex >= 0 &&
-                    gamePlay.NotifyCardPlaced(cellIndex, _talTypeId, out isDalongi))
+                    gamePlay.NotifyCardPlaced(cellIndex, _talTypeId, out bingoLineCompleted))
                 {
                     if (container != null)
                     {
-                        container.ReplaceCardAndReturnToSlot(this, isDalongi);
+                        container.ReplaceCardAndReturnToSlot(this, bingoLineCompleted);
                     }
                     return;
                 }

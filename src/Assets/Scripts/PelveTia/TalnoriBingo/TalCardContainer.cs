@@ -25,7 +25,7 @@ namespace PelveTia.TalnoriBingo
         [Range(0f, 1f)]
         public float jokerChanceOnBingo = 0.10f;
 
-        public int testTalTypeId = -1;
+        public int testTalTypeId = TalDef.EmptyId;
 
         void Start()
         {
@@ -54,7 +54,7 @@ namespace PelveTia.TalnoriBingo
 
         public void FillAllWithRandom()
         {
-            int minId = initialTalOnly ? 0 : 0;
+            int minId = 0;
             int maxId = initialTalOnly ? TalDef.DalongiId - 1 : TalDef.TalCount;
 
             for (int i = 0; i < cards.Count; i++)
