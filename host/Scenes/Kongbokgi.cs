@@ -69,7 +69,7 @@ namespace Host.Scenes
             b.Button("RestartButton", play, 850, 300, gamePlay, "OnClickRestart");
             b.Button("PlayManualButton", play, 850, 200, gamePlay, "OnClickShowManual");
             b.Add<GamePlay>(play, ("timeSlider", timeSlider), ("timeText", b.Text("TimeText", play, "", 0, 450, 400)),
-                ("scoreText", b.Text("ScoreText", scoreBox, "", 0, 20, 300, 60)), ("adddScoreText", b.Text("AddScoreText", scoreBox, "", 0, -40, 300, 40)),
+                ("scoreText", b.Text("ScoreText", scoreBox, "", 0, 20, 300, 60)), ("addScoreText", b.Text("AddScoreText", scoreBox, "", 0, -40, 300, 40)),
                 ("extraItemHyojason", hyojason), ("extraItemSutgarak", sutgarak),
                 ("scoreFontMaterials", new[] { new Material(), new Material() }), ("spatulaVisualObjects", spatulas),
                 ("scoreAnimator", scoreBox.GetComponent<Animator>()), ("missionText", missionText), ("stirCountText", stirText),

@@ -433,18 +433,18 @@ namespace ColorMatchingGame
             targetItemType = unusedTypes[UnityEngine.Random.Range(0, unusedTypes.Count)];
             UpdateStageGoalText();
 
-            int totalSlots = cylinders.Count * 4; // 5개 실린더 × 4 슬롯 = 20개
+            int totalSlots = cylinders.Count * INITIAL_SLOTS_FILLED_PER_CYLINDER; // 5개 실린더 × 4 슬롯 = 20개
             var itemsToDistribute = new List<ItemType>();
             
             // 1. 목표 아이템 5개 미리 추가
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SLOT_COUNT_PER_CYLINDER; i++)
             {
                 itemsToDistribute.Add(targetItemType);
             }
             
             // 2. 나머지 15개를 타입별로 균등 분할 (스테이지별 개수만큼)
             var otherTypes = availableTypes.Where(t => t != targetItemType).ToList();
-            int remainingSlots = totalSlots - 5; // 15개
+            int remainingSlots = totalSlots - SLOT_COUNT_PER_CYLINDER; // 15개
             
             if (otherTypes.Count > 0)
             {

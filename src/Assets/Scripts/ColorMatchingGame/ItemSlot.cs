@@ -381,7 +381,7 @@ namespace ColorMatchingGame
                 if (cylinder != null)
                 {
                     // 빈 슬롯이 있으면 이동 가능
-                    if (cylinder.slots.Count < 5)
+                    if (cylinder.slots.Count < GameManager.SLOT_COUNT_PER_CYLINDER)
                     {
                         return cylinder;
                     }

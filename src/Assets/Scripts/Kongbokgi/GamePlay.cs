@@ -16,7 +16,7 @@ namespace Kongbokgi
         [Tooltip("예: 남은 시간 03:00")]
         public TextMeshProUGUI timeText;
         public TextMeshProUGUI scoreText;
-        public TextMeshProUGUI adddScoreText;
+        public TextMeshProUGUI addScoreText;
         [Header("조커 아이템 (20초마다 무작위 1종 표시)")]
         [Tooltip("효자손 — 목표 젓기 횟수를 2회로")]
         public GameObject extraItemHyojason;
@@ -497,8 +497,8 @@ namespace Kongbokgi
             if (scoreText != null)
                 scoreText.text = AccumulatedScore.ToString();
 
-            if (adddScoreText != null)
-                adddScoreText.text = roundPoints.ToString("+#;-#;0");
+            if (addScoreText != null)
+                addScoreText.text = roundPoints.ToString("+#;-#;0");
 
             ApplyScoreTextMaterial(AccumulatedScore);
 
@@ -517,8 +517,8 @@ namespace Kongbokgi
 
             if (scoreText != null)
                 scoreText.fontSharedMaterial = mat;
-            if (adddScoreText != null)
-                adddScoreText.fontSharedMaterial = mat;
+            if (addScoreText != null)
+                addScoreText.fontSharedMaterial = mat;
         }
 
         public void ShowAlert(string message)

@@ -35,7 +35,7 @@ namespace Jangbogi
         {
             if (string.IsNullOrWhiteSpace(missionMessage))
                 return false;
-            if (GetNonEmptyRequiredIdCount() < 3)
+            if (GetNonEmptyRequiredIdCount() < SuccessMatchThreshold)
                 return false;
             return true;
         }
