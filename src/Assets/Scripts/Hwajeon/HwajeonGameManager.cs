@@ -229,15 +229,11 @@ namespace HwajeonGame
             GameStep_3 step3 = GamePlay.instance.GetComponentInChildren<GameStep_3>(true);
             GameStep_5 step5 = GamePlay.instance.GetComponentInChildren<GameStep_5>(true);
 
-            (string aTag, int flowerScore) flowerPick = GetFlowerTagAndScore(step1);
-            string aTag = flowerPick.aTag;
-            int flowerScore = flowerPick.flowerScore;
+            (string aTag, int flowerScore) = GetFlowerTagAndScore(step1);
 
             string bTag = GetSeasoningTag(step3);
             float sliderValue = step5 != null ? step5.GetCookingProgressSliderValue() : 0f;
-            (string cTag, int donenessScore) donePick = GetDonenessTagAndScore(sliderValue);
-            string cTag = donePick.cTag;
-            int donenessScore = donePick.donenessScore;
+            (string cTag, int donenessScore) = GetDonenessTagAndScore(sliderValue);
             string comboKey = aTag + "+" + bTag + "+" + cTag;
 
             // 표시 점수 = 꽃 기본점(시듦) + 익힘 기본점, 조합 표에 있으면 표의 점수 사용

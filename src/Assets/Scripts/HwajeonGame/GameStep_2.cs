@@ -153,7 +153,7 @@ namespace HwajeonGame
             if (completedImage == null)
                 return;
 
-            const float sliderMax = 30f;
+            const float sliderMax = RequiredHitCount;
             float fillAmount = Mathf.Clamp01(_hitCount / sliderMax);
             Color c = completedImage.color;
             c.a = fillAmount;

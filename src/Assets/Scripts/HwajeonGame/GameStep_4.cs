@@ -150,11 +150,11 @@ namespace HwajeonGame
             for (int i = 0; i < selectedFlowerObjects.Length; i++)
             {
                 GameObject selectedObject = selectedFlowerObjects[i];
-                int enumIndex = (int)selectedTypes[i];
+                HwajeonFlowerType flowerType = selectedTypes[i];
 
                 HwajeonStep4FlowerDragItem dragItem = selectedObject.GetComponent<HwajeonStep4FlowerDragItem>();
-                dragItem._flowerType = (HwajeonFlowerType)enumIndex;
-                dragItem._flowerImage.sprite = flowerIconSprites[enumIndex];
+                dragItem._flowerType = flowerType;
+                dragItem._flowerImage.sprite = flowerIconSprites[(int)flowerType];
                 dragItem._flowerImage.SetNativeSize();
             }
         }

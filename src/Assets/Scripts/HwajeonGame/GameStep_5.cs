@@ -45,8 +45,7 @@ namespace HwajeonGame
                 return 0;
             }
 
-            int level = cookingLevel;
-            int idx = level > 0 ? level - 1 : 0;
+            int idx = cookingLevel > 0 ? cookingLevel - 1 : 0;
             return Mathf.Clamp(idx, 0, listCount - 1);
         }
 

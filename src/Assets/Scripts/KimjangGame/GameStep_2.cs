@@ -96,8 +96,7 @@ namespace KimjangGame
             Button[] buttons = GetSaltButtons();
             for (int i = 0; i < buttons.Length; i++)
             {
-                int captured = i;
-                Button btn = buttons[captured];
+                Button btn = buttons[i];
                 if (btn == null)
                 {
                     continue;
@@ -118,7 +117,7 @@ namespace KimjangGame
                     dragSource = btn.gameObject.AddComponent<KimjangStep2SaltDragSource>();
                 }
 
-                dragSource.Configure(this, captured, _rootCanvas);
+                dragSource.Configure(this, i, _rootCanvas);
             }
         }
 

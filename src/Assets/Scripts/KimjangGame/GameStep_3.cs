@@ -61,7 +61,7 @@ namespace KimjangGame
             if (_acceptedDropCount >= bowlCabbageSequence.Count && bowlCabbageSequence.Count > 0)
                 return 30;
 
-            return _acceptedDropCount > 0 ? 10 : 10;
+            return 10;
         }
 
         public string GetCookingTierTag()

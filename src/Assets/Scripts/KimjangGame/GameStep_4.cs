@@ -142,7 +142,7 @@ namespace KimjangGame
                 return;
             }
 
-            if (buttonIndex < 0 || buttonIndex > 9)
+            if (buttonIndex < 0 || buttonIndex > SecondGroupEndInclusive)
                 return;
 
             if (_selectedButtonIndices.Contains(buttonIndex))
@@ -234,7 +234,7 @@ namespace KimjangGame
 
             for (int i = 0; i < ingredientButtonParent.childCount; i++)
             {
-                Transform root = ingredientButtonParent.GetChild(i).transform;
+                Transform root = ingredientButtonParent.GetChild(i);
                 Transform selectedMark = root.Find("Mask/Selected");
                 if (selectedMark != null)
                     selectedMark.gameObject.SetActive(_selectedButtonIndices.Contains(i));

@@ -70,7 +70,7 @@ namespace KimjangGame
 
         public float GetCookingProgressSliderValue()
         {
-            return SliderMaxForScoreMapping * Mathf.Clamp01(_completedDrops / 5f);
+            return SliderMaxForScoreMapping * Mathf.Clamp01(_completedDrops / (float)RequiredSuccessfulDrops);
         }
 
         public void Initialize()

@@ -27,10 +27,10 @@ namespace KimjangGame
             if (dropParent.childCount > 0)
                 return;
 
-            bool isFromSourceSlot = dragItem.IsOriginFromDropSlot();
+            bool sourceWasDropSlot = dragItem.IsOriginFromDropSlot();
             dragItem.PlaceTo(dropParent);
             // 소스 슬롯에서 "처음" 당겨서 놓았을 때만 카운트 (슬롯에서 다른 슬롯으로 옮길 때는 제외)
-            if (!isFromSourceSlot)
+            if (!sourceWasDropSlot)
             {
                 _step4?.NotifyItemPlacedInDropSlot();
             }

@@ -146,10 +146,10 @@ namespace NaengmyeonGame
 
             string soupIngredientTag = step1 != null ? step1.GetSoupIngredientTier() : "A3";
             string cookingTag = step2 != null ? step2.GetCookingTierTag() : "B1";
-            string noodleTypeTag = step3_2 != null ? step3_2.GetCookingTierTag() : "C1";
+            string noodleCookingTag = step3_2 != null ? step3_2.GetCookingTierTag() : "C1";
             string decorationTag = step4 != null ? step4.GetDecorationTag() : "D3";
 
-            string comboKey = $"{soupIngredientTag}+{cookingTag}+{noodleTypeTag}+{decorationTag}";
+            string comboKey = $"{soupIngredientTag}+{cookingTag}+{noodleCookingTag}+{decorationTag}";
             Debug.Log($"comboKey: {comboKey}");
 
             if (ComboTable.TryGetValue(comboKey, out var result))
