@@ -67,7 +67,7 @@ namespace Host.Scenes
 
             GameObject s4 = b.Ui("Step4", play);
             GameObject bowls = b.Choices("Bowls", s4, "Bowl", 4, 0);
-            var step4 = b.Add<GameStep_4>(s4, ("selectedSaealsimParent", bowls.transform));
+            var step4 = b.Add<GameStep_4>(s4, ("bowlDesignButtonParent", bowls.transform));
             b.Button("Step4NextButton", s4, 800, -450, step4, "OnClickNextStep");
 
             var (alert, alertText) = b.Alert(play);

@@ -51,8 +51,7 @@ namespace BongseonhwaGame
 
                 button.onClick.RemoveAllListeners();
                 button.interactable = true;
-                BongseonhwaStep1ButtonItem captured = buttonItem;
-                button.onClick.AddListener(() => OnStep1ButtonClicked(captured));
+                button.onClick.AddListener(() => OnStep1ButtonClicked(buttonItem));
             }
         }
 
@@ -111,7 +110,7 @@ namespace BongseonhwaGame
 
         public bool IsSelectionFull()
         {
-            return _selectedFlowers.Count >= 3 && _selectedLeaves.Count >= 3;
+            return _selectedFlowers.Count >= MaxSelectionsPerCategory && _selectedLeaves.Count >= MaxSelectionsPerCategory;
         }
 
         public int GetScore()
@@ -129,7 +128,7 @@ namespace BongseonhwaGame
         }
 
         /// <summary>6단계 콤보 타이머 용: 꽃 티어로 A3(기본)을 반환.</summary>
-        public (string flowerNumber, int flowerUniqueKey) GetFlowerTierForCombo()
+        public (string tag, int score) GetFlowerTierForCombo()
         {
             return ("A3", 50);
         }

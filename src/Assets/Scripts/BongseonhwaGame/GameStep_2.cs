@@ -31,8 +31,7 @@ namespace BongseonhwaGame
                 if (button != null)
                 {
                     button.onClick.RemoveAllListeners();
-                    Transform captured = powderButton;
-                    button.onClick.AddListener(() => OnClickPowder(captured));
+                    button.onClick.AddListener(() => OnClickPowder(powderButton));
                 }
 
                 index++;

@@ -51,7 +51,7 @@ namespace SamgyetangGame
             int prepScore       = step1.GetScore();  // B 태그용
             int ingredientScore = step2.GetScore();  // A 태그용
             int cookingScore    = step3.GetScore();
-            int saealsimIndex   = step4.GetSaealsimIndex();
+            int bowlDesignIndex = step4.GetBowlDesignIndex();
 
             // 표시 점수 = 세 단계 점수의 합
             int displayScore = prepScore + ingredientScore + cookingScore;
@@ -82,7 +82,7 @@ namespace SamgyetangGame
                     $"[삼계탕 GameOver] 점수: 손질={prepScore}, 재료={ingredientScore}, 끓이기={cookingScore}, 합계(단계합)={prepScore + ingredientScore + cookingScore}" +
                     $" | 표시점수={displayScore}" +
                     $" | 태그 재료={ingredientTag}, 손질={prepTag}, 끓이기={cookingTag} | comboKey={comboKey}" +
-                    $" | 콤보테이블점수={comboScore} | 그릇인덱스={saealsimIndex}",
+                    $" | 콤보테이블점수={comboScore} | 그릇인덱스={bowlDesignIndex}",
                     this);
             }
 
@@ -92,17 +92,17 @@ namespace SamgyetangGame
             GameObject finalMessage = transform.Find("Final/Message/Text_FinalMessage").gameObject;
             finalMessage.GetComponent<TextMeshProUGUI>().text = message;
 
-            ApplyFinalObjectsActive(saealsimIndex, step2.cookedIngredients);
+            ApplyFinalObjectsActive(bowlDesignIndex, step2.cookedIngredients);
 
             if (decorationObject != null)
             {
                 decorationObject.gameObject.SetActive(true);
 
-                if (saealsimIndex == 3)
+                if (bowlDesignIndex == 3)
                 {
                     decorationObject.anchoredPosition = new Vector2(0f, 113f);
                 }
-                else if (saealsimIndex == 2)
+                else if (bowlDesignIndex == 2)
                 {
                     decorationObject.anchoredPosition = new Vector2(66f, 170f);
                 }

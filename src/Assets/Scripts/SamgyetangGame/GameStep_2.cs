@@ -86,7 +86,7 @@ namespace SamgyetangGame
                 Transform selected = button.transform.Find("Mask/Selected");
                 if (selected != null)
                 {
-                    selected.gameObject.SetActive((button == ingredientButton.transform));
+                    selected.gameObject.SetActive(button == ingredientButton.transform);
                 }
             }
 

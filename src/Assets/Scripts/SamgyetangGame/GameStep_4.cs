@@ -4,7 +4,7 @@ namespace SamgyetangGame
 {
     public class GameStep_4 : MonoBehaviour
     {
-        public Transform selectedSaealsimParent;
+        public Transform bowlDesignButtonParent;
 
         string selectedBowlDesignId;
         public void OnClickNextStep()
@@ -23,34 +23,33 @@ namespace SamgyetangGame
             selectedBowlDesignId = string.Empty;
 
             int i = 0;
-            foreach (var child in selectedSaealsimParent!)
+            foreach (Transform child in bowlDesignButtonParent)
             {
-                var _child = (Transform)child;
-                _child.name = i.ToString();
-                _child.Find("Mask/Selected").gameObject.SetActive(false);
-                _child.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
-                _child.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => OnClickSaealsim(_child));
+                child.name = i.ToString();
+                child.Find("Mask/Selected").gameObject.SetActive(false);
+                child.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
+                child.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => OnClickBowlDesign(child));
                 i++;
             }
         }
 
-        public void OnClickSaealsim(Transform saealsim)
+        public void OnClickBowlDesign(Transform bowlDesign)
         {
-            foreach (Transform child in selectedSaealsimParent)
+            foreach (Transform child in bowlDesignButtonParent)
             {
-                child.Find("Mask/Selected").gameObject.SetActive(child == saealsim);
+                child.Find("Mask/Selected").gameObject.SetActive(child == bowlDesign);
             }
 
-            if (selectedBowlDesignId == saealsim.name)
+            if (selectedBowlDesignId == bowlDesign.name)
             {
                 Debug.Log("이미 선택된 그릇입니다.");
                 return;
             }
 
-            selectedBowlDesignId = saealsim.name;
+            selectedBowlDesignId = bowlDesign.name;
         }
 
-        public int GetSaealsimIndex()
+        public int GetBowlDesignIndex()
         {
             if (string.IsNullOrEmpty(selectedBowlDesignId))
                 return 0;

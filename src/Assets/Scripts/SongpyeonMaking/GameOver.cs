@@ -54,7 +54,7 @@ namespace SongpyeonMaking
             }
             string scoreTag2 = "";
             int scorePoint2 = 0;
-            if (isValidRiceFlourPortion is true)
+            if (isValidRiceFlourPortion)
             {
                 scoreTag2 = "B1";
                 scorePoint2 = 30;
