@@ -38,8 +38,7 @@ namespace NaengmyeonGame
                 if (btn != null)
                 {
                     btn.onClick.RemoveAllListeners();
-                    Transform capturedChild = child; // Capture the current child for use in the closure
-                    btn.onClick.AddListener(() => OnClickNoodleType(capturedChild));
+                    btn.onClick.AddListener(() => OnClickNoodleType(child));
                 }
 
                 index++;
