@@ -40,7 +40,7 @@ namespace Host.Scenes
                 ("scoreText", b.Text("ScoreText", play, "", 600, 480, 200)),
                 ("countdownText", b.Ui("CountdownText", play, 0, 100, 400, 200).AddComponent<Text>()),
                 ("character", (RectTransform)frog.transform), ("animator", b.Animator(frog, ("Idle", 1f), ("Clear", 0.5f), ("Fail", 0.5f))),
-                ("songpyeonUIPrefab", item), ("canvasTransform", (RectTransform)field.transform),
+                ("frogEggUIPrefab", item), ("canvasTransform", (RectTransform)field.transform),
                 ("scoreTextPrefab", floating), ("scoreParentTransform", (RectTransform)b.Ui("Scores", play).transform),
                 ("joystick", joystick), ("joystickButtons", new[] { joystick.gameObject }), ("lifeSlider", life));
             b.Button("PlayManualButton", play, 300, 480, manager, "OnManualButton");

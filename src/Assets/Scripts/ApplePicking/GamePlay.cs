@@ -222,7 +222,7 @@ namespace ApplePicking
             else return 1f;                           // 0~10초: 1초
         }
 
-        // Add this variable to track elapsed time for gauge decrease
+        // 게이지 감소 간격을 재는 타이머
         private float gaugeDecreaseTimer = 0f;
 
         private void Update()
@@ -290,7 +290,7 @@ namespace ApplePicking
 
         public void IncreaseScore(int addScore, Vector2 position)
         {
-            score = Mathf.Max(0, (score + addScore));
+            score = Mathf.Max(0, score + addScore);
             scoreText.text = score.ToString();
             scoreText.GetComponent<Animator>().SetTrigger("ScoreUp");
 

@@ -71,7 +71,7 @@ namespace FrogEating
                 {
                     StartCoroutine(FadeOutAndDestroy()); // fade-out 후 파괴
 
-                    gameController.OnSongpyeonMissed(this); // 떨어진 알 처리
+                    gameController.OnFrogEggMissed(this); // 떨어진 알 처리
                     
                     GetComponent<BoxCollider2D>().enabled = false; // 충돌 방지
                 }

@@ -13,7 +13,7 @@ namespace FrogEating
         
         public RectTransform character;
         public Animator animator;
-        public GameObject songpyeonUIPrefab;
+        public GameObject frogEggUIPrefab;
         public RectTransform canvasTransform;
         
         public float maxPlayTime = 120f;
@@ -274,9 +274,9 @@ namespace FrogEating
             float spawnY = (canvasTransform.rect.height / 2) + 10f;
             Vector2 spawnPosition = new Vector2(randomX, spawnY);
 
-            GameObject spyeon = Instantiate(songpyeonUIPrefab, canvasTransform);
-            spyeon.GetComponent<RectTransform>().anchoredPosition = spawnPosition;
-            spyeon.GetComponent<FrogEgg>().Initialize(character.transform, this, type);  // 초기화
+            GameObject frogEggObject = Instantiate(frogEggUIPrefab, canvasTransform);
+            frogEggObject.GetComponent<RectTransform>().anchoredPosition = spawnPosition;
+            frogEggObject.GetComponent<FrogEgg>().Initialize(character.transform, this, type);  // 초기화
             
             if (type == FrogEgg.FrogEggType.GreenEgg)
             {
@@ -452,9 +452,9 @@ namespace FrogEating
             character.transform.GetChild(1).gameObject.SetActive(false);
         }
         
-        public void OnSongpyeonMissed(FrogEgg songpyeon)
+        public void OnFrogEggMissed(FrogEgg frogEgg)
         {
-            FrogEgg.FrogEggType type = songpyeon.GetFrogEggType();
+            FrogEgg.FrogEggType type = frogEgg.GetFrogEggType();
 
             DecreaseFrogEggCount(type);
         }

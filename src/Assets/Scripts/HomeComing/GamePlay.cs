@@ -33,7 +33,7 @@ namespace HomeComing
         public Transform[] giftAcquisitionPopupChildren;      // 0, 1, 2 순서로 마일스톤별 팝업 자식
         public TextMeshProUGUI giftAcquisitionDistanceText;   // "N m 달성" 표시
         public TextMeshProUGUI giftAcquisitionItemText;       // 선물 종류 안내 (250/500/750m별 다른 문구)
-        private bool[] giftMilestoneTriggered = new bool[3];  // 마일스톤 1회만 발동 (호출 진입부에서 설정)
+        private bool[] giftMilestoneTriggered = new bool[GIFT_MILESTONE_DISTANCES.Length];  // 마일스톤 1회만 발동 (호출 진입부에서 설정)
 
         [Header("게임 설정")]
         public bool useCountdown = false;        // 카운트다운 사용 여부
@@ -412,7 +412,7 @@ namespace HomeComing
             }
 
             // 트로피 이동 (특정 거리 이후 왼쪽으로 이동, 0에 도달하면 상시 유지)
-            bool shouldMoveTrophy = currentDistance >= GetTrophyStartDistance(this.backgroundSpeed, TARGET_TIME);;
+            bool shouldMoveTrophy = currentDistance >= GetTrophyStartDistance(this.backgroundSpeed, TARGET_TIME);
             bool isTrophyVisible = gameMissionClearSign != null && gameMissionClearSign.anchoredPosition.x > 0f;
             if (gameMissionClearSign != null && shouldMoveTrophy && (currentDistance < TARGET_DISTANCE || isTrophyVisible))
             {

@@ -10,7 +10,7 @@ namespace SnowBallFight
     {
         private GamePlay gameController;
         
-        // 충돌 쿨다운 (같은 프레임에 여러 눙구공 처리 방지)
+        // 충돌 쿨다운 (같은 프레임에 여러 눈뭉치 처리 방지)
         private float lastCollisionTime = 0f;
         private float collisionCooldown = 0.5f;
 
@@ -21,7 +21,7 @@ namespace SnowBallFight
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            // 눙구공 확인
+            // 눈뭉치 확인
             Snowball snowball = other.GetComponent<Snowball>();
             if (snowball == null)
             {

@@ -74,21 +74,21 @@ namespace SnowBallFight
         void Start()
         {
             // 윈도우, macOS, 리눅스 플레이어에서만 조이스틱 버튼 비활성화
-            bool isJoystickPlatform = false;
+            bool shouldDisableJoystick = false;
             
             if (Application.platform == RuntimePlatform.WindowsPlayer || 
                 Application.platform == RuntimePlatform.OSXPlayer || 
                 Application.platform == RuntimePlatform.LinuxPlayer)
             {
-                isJoystickPlatform = true;
+                shouldDisableJoystick = true;
             }
             else if (Application.platform == RuntimePlatform.WebGLPlayer)
             {
-                isJoystickPlatform = false;
+                shouldDisableJoystick = false;
             }
             
-            // 조이스틱 플랫폼일 때만 조이스틱 버튼들 비활성화
-            if (isJoystickPlatform && joystickButtons != null)
+            // 데스크톱 플랫폼일 때만 조이스틱 버튼들 비활성화
+            if (shouldDisableJoystick && joystickButtons != null)
             {
                 foreach (GameObject button in joystickButtons)
                 {
