@@ -45,7 +45,7 @@ namespace Host.Scenes
             b.Add<GamePlay>(play, ("twoPlayerGroup", two), ("leftRightIcon_2P", b.Image("LeftRightIcon2P", two, 0, 400, 100, 100).gameObject),
                 ("spaceIcon_2P", b.Image("SpaceIcon2P", two, 0, 400, 100, 100).gameObject),
                 ("remainingTimeText_2P", b.Text("RemainingTime2P", two, "", 0, 480, 400)), ("cooltimeStatusText_2P", b.Text("Cooltime2P", two, "", 0, 320, 500)),
-                ("TowPlayerModeStartSign", startSign), ("TowPlayerGuideSign", b.Image("GuideSign", two, 0, -200, 600, 100).gameObject),
+                ("TwoPlayerModeStartSign", startSign), ("TwoPlayerGuideSign", b.Image("GuideSign", two, 0, -200, 600, 100).gameObject),
                 ("p1WinLossRecordText", b.Text("P1Record", two, "", -500, 400, 300)), ("p2WinLossRecordText", b.Text("P2Record", two, "", 500, 400, 300)),
                 ("roundResultP1WinSign", b.Image("P1WinSign", two, -500, 100, 300, 200).gameObject),
                 ("roundResultP2WinSign", b.Image("P2WinSign", two, 500, 100, 300, 200).gameObject),

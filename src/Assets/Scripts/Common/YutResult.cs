@@ -28,7 +28,7 @@ public class YutResult : MonoBehaviour
 			buttonText.text = "결과 확인하기";
 		}
 
-		int ran = UnityEngine.Random.Range( 0, 5);
+		int ran = UnityEngine.Random.Range( 0, results.Length);
 
 		if (ran == 0) 
 		{

@@ -1,4 +1,3 @@
-// GamePlay.cs
 using System.Collections;
 using DG.Tweening;
 using TMPro;
@@ -12,7 +11,7 @@ namespace GrainHarvest
         private static readonly float[] SpacePhaseDurations = { 10f, 5f, 15f };
 
         [Header("시간 설정")]
-        // M6에서 읽어올 값이 없을 때만 사용하는 기본 제한 시간(초)
+        // GameManager에서 읽어올 값이 없을 때만 사용하는 기본 제한 시간(초)
         public float playTimeSeconds = 120f;
 
         private static readonly string[] TwoPlayerRoundStartMessages = { "첫번째\n승부", "두번째\n승부", "세번째\n승부", "네번째\n승부", "다섯번째\n승부" };
@@ -57,8 +56,8 @@ namespace GrainHarvest
         public TextMeshProUGUI cooltimeStatusText_2P;
 
         [Header("2인용 전용 - 선승 2판 대전")]
-        public GameObject TowPlayerModeStartSign;
-        public GameObject TowPlayerGuideSign;
+        public GameObject TwoPlayerModeStartSign;
+        public GameObject TwoPlayerGuideSign;
         [Tooltip("P1 승패 기록. 예: 1승0패")]
         public TextMeshProUGUI p1WinLossRecordText;
         [Tooltip("P2 승패 기록. 예: 0승1패")]
@@ -95,7 +94,7 @@ namespace GrainHarvest
         private bool isGameComplete = false;
         private bool _isRoundTransition;
         private bool _isManualPaused;
-        private bool? lastKeyWasLeft = null;  // ✅ bool? 로 null 상태 구분
+        private bool? lastKeyWasLeft = null;  // bool? 로 null 상태 구분
         private bool? lastKeyWasLeftP2 = null;
         private int _currentRound;
         private int _p1RoundWins;
@@ -515,7 +514,7 @@ namespace GrainHarvest
             }
         }
 
-        // M6에서 시작 시 호출해 제한 시간을 설정한다
+        // GameManager에서 시작 시 호출해 제한 시간을 설정한다
         public void SetPlayTimeSeconds(float seconds)
         {
             if (seconds > 0f)
@@ -529,11 +528,11 @@ namespace GrainHarvest
             HideRoundResultSigns();
             HideRoundResultMessage();
 
-            if (TowPlayerModeStartSign != null)
-                TowPlayerModeStartSign.SetActive(false);
+            if (TwoPlayerModeStartSign != null)
+                TwoPlayerModeStartSign.SetActive(false);
             
-            if (TowPlayerGuideSign != null)
-                TowPlayerGuideSign.SetActive(false);
+            if (TwoPlayerGuideSign != null)
+                TwoPlayerGuideSign.SetActive(false);
 
             if (_twoPlayerFlowCoroutine != null)
             {
@@ -553,24 +552,24 @@ namespace GrainHarvest
 
         private IEnumerator ShowTwoPlayerRoundStartSign(int roundNumber)
         {
-            if (TowPlayerGuideSign != null)
-                TowPlayerGuideSign.SetActive(false);
+            if (TwoPlayerGuideSign != null)
+                TwoPlayerGuideSign.SetActive(false);
 
-            if (TowPlayerModeStartSign != null)
+            if (TwoPlayerModeStartSign != null)
             {
-                TextMeshProUGUI messageText = TowPlayerModeStartSign.GetComponentInChildren<TextMeshProUGUI>(true);
+                TextMeshProUGUI messageText = TwoPlayerModeStartSign.GetComponentInChildren<TextMeshProUGUI>(true);
                 if (messageText != null)
                     messageText.text = GetRoundStartMessage(roundNumber);
 
-                Debug.Log("TowPlayerModeStartSign: " + TowPlayerModeStartSign.activeSelf.ToString());
-                Debug.Log("TowPlayerModeStartSign: duration: " + TwoPlayerStartSignDuration.ToString());
-                TowPlayerModeStartSign.SetActive(true);
+                Debug.Log("TwoPlayerModeStartSign: " + TwoPlayerModeStartSign.activeSelf.ToString());
+                Debug.Log("TwoPlayerModeStartSign: duration: " + TwoPlayerStartSignDuration.ToString());
+                TwoPlayerModeStartSign.SetActive(true);
                 yield return new WaitForSeconds(TwoPlayerStartSignDuration);
-                TowPlayerModeStartSign.SetActive(false);
+                TwoPlayerModeStartSign.SetActive(false);
             }
 
-            if (TowPlayerGuideSign != null)
-                TowPlayerGuideSign.SetActive(true);
+            if (TwoPlayerGuideSign != null)
+                TwoPlayerGuideSign.SetActive(true);
         }
 
         private IEnumerator StartTwoPlayerMatch()
@@ -595,8 +594,8 @@ namespace GrainHarvest
 
                 if (_p1RoundWins >= TwoPlayerWinsToEnd || _p2RoundWins >= TwoPlayerWinsToEnd)
                 {
-                    if (TowPlayerGuideSign != null)
-                        TowPlayerGuideSign.SetActive(false);
+                    if (TwoPlayerGuideSign != null)
+                        TwoPlayerGuideSign.SetActive(false);
 
                     GameManager.instance.OnResultButton();
                     _twoPlayerFlowCoroutine = null;
@@ -613,8 +612,8 @@ namespace GrainHarvest
         {
             _isRoundTransition = true;
 
-            if (TowPlayerGuideSign != null)
-                TowPlayerGuideSign.SetActive(false);
+            if (TwoPlayerGuideSign != null)
+                TwoPlayerGuideSign.SetActive(false);
 
             // 이전 판 표시가 남아 있으면 이번 판 사인/문구와 겹쳐 보인다
             HideRoundResultSigns();
@@ -729,7 +728,7 @@ namespace GrainHarvest
             timeText.text = $"남은 시간 {minutes:00}:{seconds:00}";
         }
 
-        // M6 점수 전송용
+        // GameManager 점수 전송용
         public int GetThreshedCount() => threshedCount;
         public int GetThreshedCountP1() => threshedCount;
         public int GetThreshedCountP2() => threshedCountP2;
@@ -738,7 +737,7 @@ namespace GrainHarvest
         public int GetP1RoundLosses() => _p1RoundLosses;
         public int GetP2RoundLosses() => _p2RoundLosses;
 
-        // 설정된 총 제한 시간(초)을 반환 — M6에서 소요 시간 계산에 사용
+        // 설정된 총 제한 시간(초)을 반환 — GameManager에서 소요 시간 계산에 사용
         public float GetPlayTimeSeconds() => playTimeSeconds;
 
         // 실제 플레이에 소요된 시간(초) — 총 제한 시간 - 남은 시간
@@ -756,10 +755,10 @@ namespace GrainHarvest
             _isRoundTransition = false;
             HideRoundResultSigns();
             HideRoundResultMessage();
-            if (TowPlayerModeStartSign != null)
-                TowPlayerModeStartSign.SetActive(false);
-            if (TowPlayerGuideSign != null)
-                TowPlayerGuideSign.SetActive(false);
+            if (TwoPlayerModeStartSign != null)
+                TwoPlayerModeStartSign.SetActive(false);
+            if (TwoPlayerGuideSign != null)
+                TwoPlayerGuideSign.SetActive(false);
         }
 
         // =====================

@@ -80,45 +80,45 @@ namespace JegiKick
         /// </summary>
         private void LoadSetting()
         {
-            TextAsset jsonFile = Resources.Load<TextAsset>("JegiKick/setting");
-            if (jsonFile != null)
+            TextAsset settingFile = Resources.Load<TextAsset>("JegiKick/setting");
+            if (settingFile != null)
             {
-                string[] arr = jsonFile.text.Split('\n');
+                string[] lines = settingFile.text.Split('\n');
                 float Min_Amplitude = 0f;
                 float Max_Amplitude = 0f;
                 float Move_Speed = 0f;
                 float Fall_Speed = 0f;
                 float Character_Speed = 0f;
-                foreach (string str in arr)
+                foreach (string line in lines)
                 {
-                    if (string.IsNullOrEmpty(str) || str.StartsWith("#"))
+                    if (string.IsNullOrEmpty(line) || line.StartsWith("#"))
                     {
                         continue;
                     }
-                    string[] arrStr = str.Split('|', '=');
+                    string[] parts = line.Split('|', '=');
                     // 각 문자열의 앞뒤 공백 제거 및 다시 할당
-                    for (int i = 0; i < arrStr.Length; i++)
+                    for (int i = 0; i < parts.Length; i++)
                     {
-                        arrStr[i] = arrStr[i].Trim().ToLower();
+                        parts[i] = parts[i].Trim().ToLower();
                     }
-                    if (arrStr[0].Equals("min_amplitude"))
+                    if (parts[0].Equals("min_amplitude"))
                     {
-                        Min_Amplitude = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
-                    } else if(arrStr[0].Equals("max_amplitude"))
+                        Min_Amplitude = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                    } else if(parts[0].Equals("max_amplitude"))
                     {
-                        Max_Amplitude = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
+                        Max_Amplitude = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
-                    else if (arrStr[0].Equals("move_speed"))
+                    else if (parts[0].Equals("move_speed"))
                     {
-                        Move_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
+                        Move_Speed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
-                    else if (arrStr[0].Equals("fall_speed"))
+                    else if (parts[0].Equals("fall_speed"))
                     {
-                        Fall_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
+                        Fall_Speed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
-                    else if (arrStr[0].Equals("character_speed"))
+                    else if (parts[0].Equals("character_speed"))
                     {
-                        Character_Speed = float.Parse(arrStr[1], CultureInfo.InvariantCulture);
+                        Character_Speed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                     }
                 }
                 

@@ -28,7 +28,7 @@ namespace JegiKick
             Falling     // 실패 시 추락
         }
 
-        private const float SPEED_INCREMENT = 0.02f; // 성공 1회당 증가하는 확률 보너스(2%)
+        private const float PROBABILITY_INCREMENT = 0.02f; // 성공 1회당 증가하는 확률 보너스(2%)
 
         private JegiState currentState = JegiState.FreeFall;
         private float currentAmplitude;
@@ -175,7 +175,7 @@ namespace JegiKick
             startPosition = rectTransform.anchoredPosition;
             
             // 성공 횟수에 따른 확률 계산 (0.02f per success, 최대 100%)
-            float probabilityBonus = Mathf.Clamp01(successCount * SPEED_INCREMENT);
+            float probabilityBonus = Mathf.Clamp01(successCount * PROBABILITY_INCREMENT);
             float randomValue = Random.value;
             float actualMoveRange;
             

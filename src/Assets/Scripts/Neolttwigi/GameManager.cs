@@ -95,21 +95,21 @@ namespace Neolttwigi
                     { continue; }
                     if (!string.IsNullOrEmpty(line))
                     {
-                        string[] temp = line.Split(new[] { '|', '=' });
-                        for (var i = 0; i < temp.Length; i++)
+                        string[] parts = line.Split(new[] { '|', '=' });
+                        for (var i = 0; i < parts.Length; i++)
                         {
-                            temp[i] = temp[i].Trim().ToLower(); //trim: 공백 제거, toLower : 소문자로 변환 
-                            if (temp[0].Equals("jumpinput_duration"))
+                            parts[i] = parts[i].Trim().ToLower(); //trim: 공백 제거, toLower : 소문자로 변환 
+                            if (parts[0].Equals("jumpinput_duration"))
                             {
-                                jumpInput_duration = float.Parse(temp[1], CultureInfo.InvariantCulture);
+                                jumpInput_duration = float.Parse(parts[1], CultureInfo.InvariantCulture);
                             }
-                            if (temp[0].Equals("play_duration"))
+                            if (parts[0].Equals("play_duration"))
                             {
-                                play_duration = float.Parse(temp[1], CultureInfo.InvariantCulture);
+                                play_duration = float.Parse(parts[1], CultureInfo.InvariantCulture);
                             }
-                            if (temp[0].Equals("maxjumppower"))
+                            if (parts[0].Equals("maxjumppower"))
                             {
-                                maxjumppower = int.Parse(temp[1]);
+                                maxjumppower = int.Parse(parts[1]);
                             }
                         }
                     }

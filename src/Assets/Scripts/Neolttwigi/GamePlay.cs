@@ -363,7 +363,7 @@ public class GamePlay : MonoBehaviour
 
     private void JumpFailAnimation()
     {
-        Debug.Log("플레���어 점프 실패");
+        Debug.Log("플레이어 점프 실패");
         
         var animator = player.GetComponent<Animator>();
         animator.SetTrigger(PlayerAnimation.Fail.ToString());
@@ -375,7 +375,7 @@ public class GamePlay : MonoBehaviour
 
     private void JumpSuccessAnimation()
     {
-        Debug.Log("플레이어 점프 공");
+        Debug.Log("플레이어 점프 성공");
         
         player.Jump(jumpPowerSlider.value);
         inputPlayerJumpTimer = -1f;       

@@ -132,45 +132,45 @@ namespace Weeding
             foreach (string line in lines)
             {
                 if (string.IsNullOrEmpty(line) || line.StartsWith("#")) continue;
-                string[] temp = line.Split(new[] { '|', '=' });
-                for (int i = 0; i < temp.Length; i++)
+                string[] parts = line.Split(new[] { '|', '=' });
+                for (int i = 0; i < parts.Length; i++)
                 {
-                    temp[i] = temp[i].Trim().ToLower(); // 공백 제거 및 소문자 변환
+                    parts[i] = parts[i].Trim().ToLower(); // 공백 제거 및 소문자 변환
                 }
 
-                if (temp[0].Equals("character_speed"))
+                if (parts[0].Equals("character_speed"))
                 {
-                    characterSpeed = float.Parse(temp[1], CultureInfo.InvariantCulture);
+                    characterSpeed = float.Parse(parts[1], CultureInfo.InvariantCulture);
                 }
-                else if (temp[0].Equals("weed_count_1"))
+                else if (parts[0].Equals("weed_count_1"))
                 {
-                    weed_count_1 = int.Parse(temp[1]);
+                    weed_count_1 = int.Parse(parts[1]);
                 }
-                else if (temp[0].Equals("weed_count_2"))
+                else if (parts[0].Equals("weed_count_2"))
                 {
-                    weed_count_2 = int.Parse(temp[1]);
+                    weed_count_2 = int.Parse(parts[1]);
                 }
-                else if (temp[0].Equals("weed_count_3"))
+                else if (parts[0].Equals("weed_count_3"))
                 {
-                    weed_count_3 = int.Parse(temp[1]);
+                    weed_count_3 = int.Parse(parts[1]);
                 }
-                else if (temp[0].Equals("spawn_weed_1"))
+                else if (parts[0].Equals("spawn_weed_1"))
                 {
-                    var temp2 = temp[1].Split('~');
-                    spawn_weed_1[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
-                    spawn_weed_1[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
+                    var range = parts[1].Split('~');
+                    spawn_weed_1[0] = float.Parse(range[0], CultureInfo.InvariantCulture);
+                    spawn_weed_1[1] = float.Parse(range[1], CultureInfo.InvariantCulture);
                 }
-                else if (temp[0].Equals("spawn_weed_2"))
+                else if (parts[0].Equals("spawn_weed_2"))
                 {
-                    var temp2 = temp[1].Split('~');
-                    spawn_weed_2[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
-                    spawn_weed_2[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
+                    var range = parts[1].Split('~');
+                    spawn_weed_2[0] = float.Parse(range[0], CultureInfo.InvariantCulture);
+                    spawn_weed_2[1] = float.Parse(range[1], CultureInfo.InvariantCulture);
                 }
-                else if (temp[0].Equals("spawn_weed_3"))
+                else if (parts[0].Equals("spawn_weed_3"))
                 {
-                    var temp2 = temp[1].Split('~');
-                    spawn_weed_3[0] = float.Parse(temp2[0], CultureInfo.InvariantCulture);
-                    spawn_weed_3[1] = float.Parse(temp2[1], CultureInfo.InvariantCulture);
+                    var range = parts[1].Split('~');
+                    spawn_weed_3[0] = float.Parse(range[0], CultureInfo.InvariantCulture);
+                    spawn_weed_3[1] = float.Parse(range[1], CultureInfo.InvariantCulture);
                 }
             }
             playPanel.SetSetting(characterSpeed, spawn_weed_1, spawn_weed_2, spawn_weed_3, weed_count_1, weed_count_2, weed_count_3);

@@ -147,7 +147,7 @@ namespace Weeding
 
             if (Input.GetKeyDown(KeyCode.Return))
             {
-                OnStepSucccessed();
+                OnStepSucceeded();
             }
         }
 
@@ -164,7 +164,7 @@ namespace Weeding
 
                     if (currentCount >= activateCount)
                     {
-                        Invoke("OnStepSucccessed", 1f);
+                        Invoke("OnStepSucceeded", 1f);
                     }
                 }
             }
@@ -226,7 +226,7 @@ namespace Weeding
             }
         }
 
-        private void OnStepSucccessed()
+        private void OnStepSucceeded()
         {
             character.SetMoveable(false);
             StopAllCoroutines();

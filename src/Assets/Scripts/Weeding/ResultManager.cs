@@ -17,7 +17,7 @@ namespace Weeding
         {
             int minutes = Mathf.FloorToInt(totalTime / 60);
             int seconds = Mathf.FloorToInt(totalTime % 60);
-            totalTimeText.text = string.Format("총 {00:00}분 {1:00}초 만에\n벌초를 성공했어요!",
+            totalTimeText.text = string.Format("총 {0:00}분 {1:00}초 만에\n벌초를 성공했어요!",
                                                 minutes, seconds);
         }
 

@@ -118,12 +118,12 @@ namespace YutDivination
 
             DirectoryInfo info = new DirectoryInfo(Application.dataPath);
 
-            string fileFath = Application.streamingAssetsPath + File_Name;
+            string filePath = Application.streamingAssetsPath + File_Name;
 
-            Debug.Log("setting file : " + fileFath);
-            if (File.Exists(fileFath))
+            Debug.Log("setting file : " + filePath);
+            if (File.Exists(filePath))
             {
-                StreamReader sr = new StreamReader(fileFath);
+                StreamReader sr = new StreamReader(filePath);
 
                 while (true)
                 {
